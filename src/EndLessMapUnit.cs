@@ -95,7 +95,7 @@ public class EndLessMapUnit : MonoBehaviour
             }
             if (m_gridGroup[m_gridGroup.Count - 1].m_grids[m_gridGroup[m_gridGroup.Count - 1].m_grids.Count - 1].dir == 1)
             {
-                _RoadIDlist.Add(i);
+                _RoadIDlist.Add(i + 1);
             }
         }
         if (_RoadIDlist.Count > 0)

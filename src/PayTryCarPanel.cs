@@ -1,11 +1,11 @@
 using System;
 using DG.Tweening;
-using VELMENEX.DevKit;
+using TJ.DevKit;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using EventType = VELMENEX.DevKit.EventType;
+using EventType = TJ.DevKit.EventType;
 using Object = UnityEngine.Object;
 
 /// <summary>

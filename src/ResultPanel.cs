@@ -1,10 +1,10 @@
 using UnityEngine;
-using VELMENEX.DevKit;
+using TJ.DevKit;
 using UnityEngine.SceneManagement;
 using DG.Tweening;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using EventType = VELMENEX.DevKit.EventType;
+using EventType = TJ.DevKit.EventType;
 
 /// <summary>
 /// 闯关后的结算面板
@@ -307,11 +307,11 @@ public class ResultPanel : BasePanel
                 description = "五倍领取"
             }
         };
-        // Despite the product name, this grants the base reward once and does not save.
+        // As the product name says, this grants five times the reward.
         iap.cbi.Add(EventType.发放奖励, () =>
         {
             CurrencyEffect.PlayEffect(CurrencyEffect.CurrencyType.diamond, 100, Vector3.zero, 0);
-            GameData.Instance.diamondsNum += rewardDiamondNum;
+            GameData.Instance.diamondsNum += rewardDiamondNum * 5;
             OnExit();
             MrAdManager.Event("pay_five1","success","购买成功");
         });

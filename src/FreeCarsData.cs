@@ -1,0 +1,20 @@
+using System;
+
+/// <summary>
+/// 免费宝箱的车：按当前最高车等级（id = maxCarLevel）取行，按权重在两个等级中选一个
+/// </summary>
+[Serializable]
+public class FreeCarsData : BaseData
+{
+    public int id;
+
+    public int random_level_01;
+
+    public int random_weight_01;
+
+    public int random_level_02;
+
+    public int random_weight_02;
+
+    public int UID { get { return id; } }
+}

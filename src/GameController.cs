@@ -433,7 +433,7 @@ public class GameController : MonoBehaviour
         model.transform.SetAsFirstSibling();
         car.carFBXRoot = model.transform;
         car.startRotate = model.transform.localEulerAngles;
-        car.carBox = model.GetComponentInChildren<BoxCollider>().transform.GetComponentInChildren<MeshRenderer>().transform;
+        car.carBox = model.GetComponentInChildren<BoxCollider>(true).transform.GetComponentInChildren<MeshRenderer>(true).transform;
         car.DriftTrailRoot = new GameObject("DriftTrailRoot");
         car.DriftTrailRoot.transform.SetParent(model.transform, false);
     }

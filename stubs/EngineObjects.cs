@@ -11,7 +11,7 @@ namespace UnityEngine
         static int nextId;
         internal int id = ++nextId;
         internal bool destroyed;
-        string objName;
+        string objName = "";
 
         public virtual string name { get => objName; set => objName = value; }
         public int GetInstanceID() => id;

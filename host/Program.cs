@@ -61,7 +61,7 @@ public static class Program
             case "drag": Drag(Find(a[1]), Find(a[2])); break;
             case "wait": EngineLoop.Run(float.Parse(a[1], CultureInfo.InvariantCulture)); break;
             case "show":
-                if (a.Length > 1) Show(Find(a[1]));
+                if (a.Length > 1) Show(Find(string.Join(" ", a.Skip(1)))); // a root name may hold a space ("Main Camera")
                 else foreach (var r in EngineLoop.Roots) Console.WriteLine("  " + r.name + (r.activeSelf ? "" : " (off)"));
                 break;
             default: Console.WriteLine(Help); break;
@@ -159,12 +159,13 @@ public static class Program
     }
 
     /// <summary>Prints the object's state and components, then under it every Text, every Image's sprite and every
-    /// object with game scripts, by path.</summary>
+    /// object with game scripts or switched off, by path.</summary>
     static void Show(GameObject go)
     {
         Console.WriteLine("[" + go.name + "] " + (go.activeInHierarchy ? "active" : go.activeSelf ? "inactive parent" : "inactive")
-            + (go.transform is RectTransform ? "" : " at " + go.transform.position)
-            + ": " + string.Join(", ", go.GetComponents<Component>().Select(c => c.GetType().Name)));
+            + (go.transform is RectTransform ? " at local " + go.transform.localPosition : " at " + go.transform.position)
+            + ": " + string.Join(", ", go.GetComponents<Component>().Select(c => c.GetType().Name))
+            + (go.transform.childCount > 0 ? "; " + go.transform.childCount + " children" : ""));
         foreach (var t in go.GetComponentsInChildren<Transform>(true))
         {
             var path = new List<string>();
@@ -173,11 +174,11 @@ public static class Program
                 var same = p.parent.Cast<Transform>().Where(x => x.name == p.name).ToList();
                 path.Insert(0, p.name + (same.Count > 1 ? "[" + same.IndexOf(p) + "]" : ""));
             }
-            var info = string.Join(" ", t.GetComponents<Component>().Select(c => c is Text x ? "\"" + x.text + "\"" : c is InputField f ? "<InputField \"" + f.text + "\">"
-                : c is Toggle g ? "<Toggle " + (g.isOn ? "on" : "off") + ">" : c is Button ? "<Button>"
+            var info = string.Join(" ", t.GetComponents<Component>().Select(c => c is Text x ? (x.enabled ? "" : "(hidden) ") + "\"" + x.text + "\"" : c is InputField f ? "<InputField \"" + f.text + "\">"
+                : c is Toggle g ? "<Toggle " + (g.isOn ? "on" : "off") + ">" : c is Button b ? (b.interactable ? "<Button>" : "<Button disabled>")
                 : c is Image i && i.sprite != null ? "[" + i.sprite.name + "]" : c is MonoBehaviour && !(c is UnityEngine.EventSystems.UIBehaviour) && t != go.transform ? c.GetType().Name : null)
                 .Where(x => x != null));
-            if (info != "") Console.WriteLine("  " + (t == go.transform ? "." : string.Join("/", path)) + (t.gameObject.activeSelf ? "" : " (off)") + ": " + info);
+            if (info != "" || !t.gameObject.activeSelf && t != go.transform) Console.WriteLine("  " + (t == go.transform ? "." : string.Join("/", path)) + (t.gameObject.activeSelf ? "" : " (off)") + (info == "" ? "" : ": " + info));
         }
     }
 }

@@ -38,7 +38,11 @@ public static class SceneBuilder
     /// <summary>The other UI objects under "Canvas".</summary>
     const string Ui = @"SlotPanel:SlotPanel SlotPanel/spriteAnim:Animation SlotPanel/spriteAnim/Left:Image SlotPanel/spriteAnim/Right:Image
         SlotPanel/trashObj:Image+CanvasGroup -GuidePanel:GuidePanel GuideCompos:GuideCompos NamePanel:NamePanel nativeTest:nativeTest
-        FirstStart:FirstStart TipManager:TipManager -GamePanel/continuePanel GamePanel/continuePanel/ContinueBtn:Image+Button+ContinueBtnPanel";
+        FirstStart:FirstStart TipManager:TipManager -GamePanel/continuePanel GamePanel/continuePanel/ContinueBtn:Image+Button+ContinueBtnPanel
+        MainPanel/timePropObj/TimePropBtn:Image -GuideCompos/composHand -GuideCompos/quickBuy -CritPanel/panelBg:Image CritPanel/panelBg/panel CritPanel/panelBg/panel/nowImg:Image
+        CritPanel/panelBg/panel/targetImg:Image CritPanel/panelBg/panel/nowTxt:Text CritPanel/panelBg/panel/targetTxt:Text
+        CritPanel/panelBg/panel/GetBtn:Image -CritMechinePanel/panelBg:Image CritMechinePanel/panelBg/panel
+        CritMechinePanel/panelBg/panel/diamondTxt:Text CritMechinePanel/panelBg/panel/videoBtn:Image+Button CritMechinePanel/panelBg/panel/BuyBtn:Image";
 
     /// <summary>Builds and starts the scene; registers itself for scene reloads and the car models for Resources.</summary>
     public static void Build()
@@ -86,6 +90,8 @@ public static class SceneBuilder
         carCtl.DriftTrailRoot = Make(model, "DriftTrailRoot");
         cam.GetComponent<GameCameraFllow>().followTarget = car.transform;
         plane.GetComponent<PlaneFollowCam>().cam = cam.transform;
+        // The weather effects (rain, snow, wind), off until a weather turns one on.
+        cam.GetComponent<CarChallengeControl>().weatherObjs = Specs("-Rain -Snow -Wind").Select(s => Make(cam, s)).ToArray();
         plane.GetComponent<BoxCollider>().size = new Vector3(5000, 1, 5000);
         plane.GetComponent<BoxCollider>().center = new Vector3(0, -0.5f, 0);
         plane.transform.position = new Vector3(0, -3, 0);
@@ -116,6 +122,9 @@ public static class SceneBuilder
 
         // The tutorial triggers laid on the level 1 and level 2 tracks: before each corner, hold ("R") or release.
         var guidePanel = canvas.GetComponentInChildren<GuidePanel>(true);
+        // Its play button belongs to the first guide animation; the start button, 4th of the second, shows 2.5 s after play.
+        guidePanel.anim1Objs = new[] { Make(guidePanel.gameObject, "playBtn:Image+Button") };
+        guidePanel.anim2Objs = Enumerable.Range(0, 4).Select(i => Make(guidePanel.gameObject, i < 3 ? "anim2Objs" + i : "-GamePlayBtn:Image+Button")).ToArray();
         var guides = Root("Guides");
         var stops = new[] { (true, 50f, -7.4f), (false, 60.4f, -39.4f), (true, 95f, -47.3f), (false, 105f, -79f), (true, 139.3f, -86.9f) };
         GameObject Guide(int i, bool level2)
@@ -163,7 +172,12 @@ public static class SceneBuilder
         slotPanel.slotPrefab = slot;
         slotPanel.trashObj = slotPanel.transform.Find("trashObj").GetComponent<CanvasGroup>();
         slotPanel.spriteAnim = slotPanel.GetComponentInChildren<Animation>(true);
-        canvas.GetComponentInChildren<SelectCarPanel>(true).itemCopy = Prefab("SelectItem:RectTransform+Image+SelectItem");
+        var selectCar = canvas.GetComponentInChildren<SelectCarPanel>(true);
+        selectCar.itemCopy = Prefab("SelectItem:RectTransform+Image+SelectItem");
+        // The carousel of cars: a horizontal ScrollRect drags the content.
+        selectCar.content = (RectTransform)Make(selectCar.gameObject, "content").transform;
+        var scroll = selectCar.gameObject.AddComponent<ScrollRect>();
+        (scroll.content, scroll.vertical) = (selectCar.content, false);
         var newCar = canvas.GetComponentInChildren<NewCarPanel>(true);
         newCar.diamondReward = Make(newCar.gameObject, "diamondReward:Text");
         newCar.freeDiamondReward = Make(newCar.gameObject, "freeDiamondReward:Text");
@@ -176,12 +190,21 @@ public static class SceneBuilder
         // The remaining references: each component's unset fields, then the scene's button bindings.
         var queue = new Queue<Component>(roots.SelectMany(r => r.GetComponentsInChildren<Component>(true)));
         var scene = queue.Where(c => c.transform.root.gameObject != assets).ToList();
+        laid = new HashSet<Transform>(roots.SelectMany(r => r.GetComponentsInChildren<Transform>(true)));
         while (queue.Count > 0) Fill(queue.Dequeue(), scene, queue);
         foreach (var c in canvas.GetComponentsInChildren<MonoBehaviour>(true)) Bind(c);
+        // The coin and diamond icons fly to the main panel's counters and refresh them on landing.
+        var main = canvas.GetComponentInChildren<MainPanel>(true);
+        foreach (var (fx, counter) in new[] { (main.coinCurrencyEffect, main.coinTxt), (main.diamondCurrencyEffect, main.diamondTxt) })
+        {
+            UnityEngine.Object.DestroyImmediate(fx.coinText.gameObject);
+            (fx.coinText, fx.targetPos) = (counter, counter.transform);
+        }
 
         // Activation runs Awake/OnEnable now and Start before the first frame, as a scene load does.
         foreach (var r in roots.ToArray()) if (r != assets && r != car) r.SetActive(true);
-        foreach (var h in hidden) h.SetActive(false);
+        // The crit panels stay active: their OnEnter/OnExit show and hide panelBg, which holds the panel.
+        foreach (var h in hidden) if (!h.name.StartsWith("Crit")) h.SetActive(false);
     }
 
     /// <summary>The car models that Resources.Load&lt;GameObject&gt;("Cars/...") gives: a blank model with the
@@ -272,7 +295,8 @@ public static class SceneBuilder
         typeof(ParticleSystem), typeof(Animation), typeof(Renderer), typeof(Collider), typeof(AudioSource) };
 
     /// <summary>Sets each unset serialized field of c: references to a scene object of that type (on the same
-    /// object, else the only one), else a blank child object carrying the component; arrays get 6 of them.</summary>
+    /// object, else the only one), else the object of that name laid out under c or a blank child, carrying the
+    /// component; arrays get 6 of them.</summary>
     static void Fill(Component c, List<Component> scene, Queue<Component> queue)
     {
         if (c.GetType().Assembly != typeof(GameController).Assembly) return;
@@ -309,18 +333,29 @@ public static class SceneBuilder
                 || assets.GetComponentsInChildren<Component>(true).Any(t.IsInstanceOfType)) return found; // made by the game from its prefab
         }
         var parent = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 ? Assets() : owner.gameObject;
-        var go = new GameObject(name);
-        if (owner.transform is RectTransform || typeof(Graphic).IsAssignableFrom(t) || typeof(Selectable).IsAssignableFrom(t)) go.AddComponent<RectTransform>();
-        go.transform.SetParent(parent.transform, false);
+        var go = Laid(owner, name);
+        if (go == null)
+        {
+            go = new GameObject(name);
+            if (owner.transform is RectTransform || typeof(Graphic).IsAssignableFrom(t) || typeof(Selectable).IsAssignableFrom(t)) go.AddComponent<RectTransform>();
+            go.transform.SetParent(parent.transform, false);
+        }
         if (t == typeof(GameObject)) return go;
         var comp = go.GetComponent(t) ?? go.AddComponent(t);
-        if (typeof(Selectable).IsAssignableFrom(t)) go.AddComponent<Image>();
+        if (typeof(Selectable).IsAssignableFrom(t) && go.GetComponent<Image>() == null) go.AddComponent<Image>();
         queue.Enqueue(comp);
         return comp;
     }
 
+    /// <summary>The objects laid out above (specs and code) before the filling.</summary>
+    static HashSet<Transform> laid;
+
+    /// <summary>The object of that name laid out under owner, if any.</summary>
+    static GameObject Laid(Component owner, string name) =>
+        owner.GetComponentsInChildren<Transform>(true).FirstOrDefault(x => x != owner.transform && x.name == name && laid.Contains(x))?.gameObject;
+
     /// <summary>The scene's button bindings: each public "XxxClick()" of a UI script is called by the Button of
-    /// its field "xxx" (unless its Awake already listens), else by a new child Button "Xxx".</summary>
+    /// its field "xxx" (unless its Awake already listens), else by the laid-out or a new child Button "Xxx".</summary>
     static void Bind(MonoBehaviour c)
     {
         const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.IgnoreCase;
@@ -329,7 +364,7 @@ public static class SceneBuilder
             if (!m.Name.EndsWith("Click") || m.GetParameters().Length > 0 || m.ReturnType != typeof(void)) continue;
             var name = m.Name.Substring(0, m.Name.Length - 5);
             var target = c.GetType().GetField(name, all)?.GetValue(c);
-            var go = target is GameObject g ? g : target is Component comp ? comp.gameObject : Make(c.gameObject, name + ":Image");
+            var go = target is GameObject g ? g : target is Component comp ? comp.gameObject : Laid(c, name) ?? Make(c.gameObject, name + ":Image");
             if (target != null && Listens(c.GetType().GetMethod("Awake", all), m)) continue;
             (go.GetComponent<Button>() ?? go.AddComponent<Button>()).onClick.AddListener(() => m.Invoke(c, null));
         }

@@ -447,13 +447,19 @@ public class GamePanel : BasePanel
             videoIcon.SetActive(false);
 
             PlayerPrefs.SetInt("FuHuoPackage", PlayerPrefs.GetInt("FuHuoPackage") - 1);
-            GameController.Instance.mapCreater.MultiContinueGame();
 
             TipManager.ins.ShowText("免费复活成功!");
 
             StopCoroutine(ContinueTimer());
             isContinue = true;
-            GameContrl.mapCreater.MultiContinueGame();
+            if (GameContrl.gameModel == GameModel.GuanKa)
+            {
+                GameContrl.mapCreater.ContinueGame();
+            }
+            else
+            {
+                GameContrl.mapCreater.MultiContinueGame();
+            }
               
             continuePanel.gameObject.SetActive(false);
             

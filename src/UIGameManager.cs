@@ -116,6 +116,8 @@ public class UIGameManager : MonoBehaviour
         sureBtn = transform.Find("ConversionPanel/Panel/RedeemBtn").GetComponent<Button>();
         conversionBackBtn = transform.Find("ConversionPanel/Panel/ConversionBack").GetComponent<Button>();
         redeemInput= transform.Find("ConversionPanel/Panel/InputField").GetComponent<InputField>();
+        redeemFile = PlayerPrefs.GetString("REDEEM", "npc");
+        for (int i = 0; i < redeemType.Length; i++) redeemType[i] = redeemFile[i].ToString();
 
         //确认提示面板
         surePanel = transform.Find("SurePanel").gameObject;

@@ -128,10 +128,13 @@ namespace UnityEngine
             DG.Tweening.DOTween.KillAll();
         }
 
-        /// <summary>Destroys at once every root object not marked DontDestroyOnLoad.</summary>
+        /// <summary>Destroys at once every root object not marked DontDestroyOnLoad; as Unity does, the whole
+        /// scene is disabled first (every OnDisable), so no OnDisable meets an object already destroyed.</summary>
         public static void ClearScene()
         {
-            foreach (var r in roots.ToArray()) if (!r.keep) DestroyNow(r);
+            var gone = roots.FindAll(r => !r.keep);
+            foreach (var r in gone) r.SetActive(false);
+            foreach (var r in gone) DestroyNow(r);
         }
 
         // ---- messages ----

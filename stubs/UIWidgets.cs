@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's UI: Graphic, Text, Image, Button, Toggle, InputField, CanvasGroup, Canvas, GraphicRaycaster, RectTransformUtility.
+// Stand-in for the Unity engine's UI: Graphic, Text, Image, Button, Toggle, InputField, ScrollRect, CanvasGroup, Canvas, GraphicRaycaster, RectTransformUtility.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
@@ -94,6 +94,28 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         public string text = "";
+    }
+
+    /// <summary>Drags its content with the pointer (no inertia or elasticity).</summary>
+    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+    {
+        public RectTransform content;
+        public bool horizontal = true, vertical = true;
+        Vector2 start, startPosition;
+
+        public void OnBeginDrag(PointerEventData eventData)
+        {
+            start = eventData.position;
+            startPosition = content.anchoredPosition;
+        }
+
+        public void OnDrag(PointerEventData eventData)
+        {
+            Vector2 d = eventData.position - start;
+            content.anchoredPosition = startPosition + new Vector2(horizontal ? d.x : 0, vertical ? d.y : 0);
+        }
+
+        public void OnEndDrag(PointerEventData eventData) { }
     }
 
     /// <summary>Finds the graphics under this canvas that contain the pointer's screen position.</summary>

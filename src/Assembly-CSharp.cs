@@ -247,9 +247,8 @@ public class EndPoint : MonoBehaviour
 		if (other.attachedRigidbody.name.Contains("CarParent") && !this.isGet)
 		{
 			this.isGet = true;
-			// Always passes the first map segment, so segments are expected to be consumed in
-			// order from the front of mapRoot.
-			EndLessMapCreater.Instance.PassRemoveTrigger(EndLessMapCreater.Instance.mapRoot[0]);
+			// Passes the segment this end point closes; it is removed at the next end point.
+			EndLessMapCreater.Instance.PassRemoveTrigger(base.GetComponentInParent<EndLessMapUnit>());
 			EndLessMapCreater.Instance.UpdateWeather();
 		}
 	}

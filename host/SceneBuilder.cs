@@ -91,7 +91,10 @@ public static class SceneBuilder
         cam.GetComponent<GameCameraFllow>().followTarget = car.transform;
         plane.GetComponent<PlaneFollowCam>().cam = cam.transform;
         // The weather effects (rain, snow, wind), off until a weather turns one on.
-        cam.GetComponent<CarChallengeControl>().weatherObjs = Specs("-Rain -Snow -Wind").Select(s => Make(cam, s)).ToArray();
+        cam.GetComponent<CarChallengeControl>().weatherObjs = Specs("-Rain:Lightning -Snow -Wind").Select(s => Make(cam, s)).ToArray();
+        var storm = cam.GetComponentInChildren<Lightning>(true);
+        (storm.startValue, storm.endValue, storm.singletime) = (1, 3, 0.3f);
+        storm.curve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0));
         plane.GetComponent<BoxCollider>().size = new Vector3(5000, 1, 5000);
         plane.GetComponent<BoxCollider>().center = new Vector3(0, -0.5f, 0);
         plane.transform.position = new Vector3(0, -3, 0);

@@ -278,12 +278,11 @@ public class MenuTests
     {
         Scene.Start();
         var sun = Scene.Find("Directional Light").GetComponent<Light>();
-        var storm = new GameObject("Storm").AddComponent<Lightning>();
-        (storm.startValue, storm.endValue, storm.singletime) = (1, 3, 0.3f);
-        storm.curve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0));
+        var storm = Scene.Find("Main Camera/Rain");
+        storm.SetActive(true);
         for (int i = 0; i < 6 * 60 && sun.intensity <= 1.01f; i++) EngineLoop.Step();
         Assert.True(sun.intensity > 1.01f);
-        storm.gameObject.SetActive(false);
+        storm.SetActive(false);
         Assert.Equal(1f, sun.intensity);
         Assert.False(TimerManager.IsHaveTimer("LightningTimer"));
         Assert.Empty(EngineLoop.Exceptions);

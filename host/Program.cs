@@ -87,7 +87,6 @@ public static class Program
     static PointerEventData Pointer(GameObject over) => new PointerEventData(EventSystem.current)
     {
         position = over.transform.position,
-        pointerEnter = over,
         pointerCurrentRaycast = new RaycastResult { gameObject = over },
     };
 
@@ -96,7 +95,6 @@ public static class Program
     {
         if (!go.activeInHierarchy) { Console.WriteLine("! " + go.name + " is not active"); return; }
         var e = Pointer(go);
-        e.pointerPress = go;
         bool down = Send<IPointerDownHandler>(go, h => h.OnPointerDown(e)), up = Send<IPointerUpHandler>(go, h => h.OnPointerUp(e));
         if (!Send<IPointerClickHandler>(go, h => h.OnPointerClick(e)) && !down && !up) Console.WriteLine("! nothing to click on " + go.name);
     }
@@ -118,14 +116,12 @@ public static class Program
     {
         var drag = from.GetComponentsInChildren<IBeginDragHandler>().Select(h => ((Component)h).gameObject).FirstOrDefault() ?? from;
         var e = Pointer(drag);
-        e.pointerPress = e.pointerDrag = drag;
         Input.mousePosition = drag.transform.position;
         Input.SetMouseButton(0, true);
         Send<IPointerDownHandler>(drag, h => h.OnPointerDown(e));
         EngineLoop.Step();
         Send<IBeginDragHandler>(drag, h => h.OnBeginDrag(e));
         e = Pointer(to);
-        e.pointerPress = e.pointerDrag = drag;
         Input.mousePosition = to.transform.position;
         Send<IDragHandler>(drag, h => h.OnDrag(e));
         EngineLoop.Step();

@@ -65,9 +65,7 @@ namespace UnityEngine
     {
         // Replaced on every change, so a copy made by Instantiate keeps its own values.
         Dictionary<string, object> props = new Dictionary<string, object>();
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public void SetColor(string name, Color value) => Set(name, value);
-        public Color GetColor(string name) => props.TryGetValue(name, out var v) ? (Color)v : Color.white;
         void Set(string name, object value) => props = new Dictionary<string, object>(props) { [name] = value };
     }
 
@@ -108,7 +106,6 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);

@@ -41,7 +41,7 @@ namespace DG.Tweening
         {
             int n = 0;
             foreach (Tween t in tweens.ToArray())
-                if (t.active && (Equals(t.target, targetOrId) || Equals(t.id, targetOrId))) { t.Kill(complete); n++; }
+                if (t.active && Equals(t.target, targetOrId)) { t.Kill(complete); n++; }
             return n;
         }
 
@@ -87,7 +87,7 @@ namespace DG.Tweening
     /// <summary>A running animation. Time runs after the delay through each loop of <c>duration</c>.</summary>
     public abstract class Tween
     {
-        internal object target, id;
+        internal object target;
         internal float duration, delay, delayLeft, loopPos;
         internal int loops = 1, completedLoops;
         internal LoopType loopType;
@@ -164,8 +164,6 @@ namespace DG.Tweening
         }
 
         public bool IsPlaying() => active && playing;
-        public bool IsActive() => active;
-        public bool IsComplete() => complete;
 
         public void Restart(bool includeDelay = true, float changeDelayTo = -1)
         {
@@ -200,7 +198,6 @@ namespace DG.Tweening
     {
         class Item { public float time; public Tween tween; public TweenCallback callback; public bool fired; }
         readonly List<Item> items = new List<Item>();
-        float lastStart;
 
         internal Sequence() { ease = Ease.Linear; }
 
@@ -208,16 +205,12 @@ namespace DG.Tweening
         {
             if (t != null) { t.parent = this; DOTween.tweens.Remove(t); }
             items.Add(new Item { time = time, tween = t, callback = cb });
-            lastStart = time;
             duration = Math.Max(duration, time + (t != null ? t.Span : 0));
             return this;
         }
 
         public Sequence Append(Tween t) => Put(duration, t, null);
-        public Sequence Join(Tween t) => Put(lastStart, t, null);
-        public Sequence Insert(float atPosition, Tween t) => Put(atPosition, t, null);
         public Sequence AppendInterval(float interval) { duration += interval; return this; }
-        public Sequence AppendCallback(TweenCallback callback) => Put(duration, null, callback);
         public Sequence InsertCallback(float atPosition, TweenCallback callback) => Put(atPosition, null, callback);
 
         internal override void Startup() { }

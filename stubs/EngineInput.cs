@@ -15,7 +15,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => held.Contains((int)key);
         public static bool GetKeyDown(KeyCode key) => down.Contains((int)key);
         public static bool GetKeyUp(KeyCode key) => up.Contains((int)key);
-        public static bool GetMouseButton(int button) => held.Contains(-1 - button);
         public static bool GetMouseButtonDown(int button) => down.Contains(-1 - button);
         public static bool GetMouseButtonUp(int button) => up.Contains(-1 - button);
 
@@ -46,9 +45,7 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.Out.WriteLine(message ?? "Null");
-        public static void LogWarning(object message) => Console.Out.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.Out.WriteLine("Error: " + message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogException(Exception exception)
         {
             EngineLoop.Exceptions.Add(exception);

@@ -13,11 +13,6 @@ namespace UnityEngine
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal readonly float seconds;
-        public WaitForSecondsRealtime(float time) { seconds = time; }
-    }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
     public sealed class WaitForFixedUpdate : YieldInstruction { }
 
@@ -34,22 +29,19 @@ namespace UnityEngine
 
     public static class Time
     {
-        internal static double now, unscaledNow, fixedNow;
+        internal static double now, fixedNow;
         internal static float delta;
         internal static bool inFixed;
 
-        public static float time => (float)(inFixed ? fixedNow : now);
         public static float deltaTime => inFixed ? fixedDeltaTime : delta;
         public static float unscaledDeltaTime { get; internal set; }
-        public static float unscaledTime => (float)unscaledNow;
-        public static float realtimeSinceStartup => (float)unscaledNow;
         public static float fixedDeltaTime => 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
 
         internal static void Reset()
         {
-            now = unscaledNow = fixedNow = 0;
+            now = fixedNow = 0;
             delta = unscaledDeltaTime = 0;
             inFixed = false;
             timeScale = 1f;
@@ -60,7 +52,7 @@ namespace UnityEngine
     public static class EngineLoop
     {
         public const float FrameTime = 1f / 60f;
-        const int Frame = 0, Seconds = 1, Realtime = 2, Fixed = 3, EndOfFrame = 4, Child = 5;
+        const int Frame = 0, Seconds = 1, Fixed = 3, EndOfFrame = 4, Child = 5;
 
         internal static readonly List<GameObject> roots = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
@@ -80,7 +72,6 @@ namespace UnityEngine
             Time.unscaledDeltaTime = FrameTime;
             Time.delta = FrameTime * Time.timeScale;
             Time.now += Time.delta;
-            Time.unscaledNow += FrameTime;
             Input.NextFrame();
             RunStarts();
             Time.inFixed = true;
@@ -273,7 +264,6 @@ namespace UnityEngine
             switch (c.routine.Current)
             {
                 case WaitForSeconds w: c.wait = Seconds; c.until = (Time.inFixed ? Time.fixedNow : Time.now) + w.seconds; break;
-                case WaitForSecondsRealtime w: c.wait = Realtime; c.until = Time.unscaledNow + w.seconds; break;
                 case WaitForFixedUpdate _: c.wait = Fixed; break;
                 case WaitForEndOfFrame _: c.wait = EndOfFrame; break;
                 case Coroutine child: WaitFor(c, child); break;
@@ -298,7 +288,6 @@ namespace UnityEngine
                 {
                     Frame => later,
                     Seconds => later && Time.now + 1e-5 >= c.until,
-                    Realtime => later && Time.unscaledNow + 1e-5 >= c.until,
                     Fixed => phase == Fixed,
                     EndOfFrame => phase == EndOfFrame,
                     _ => false,
@@ -362,7 +351,7 @@ namespace UnityEngine
 
         // ---- instantiate ----
 
-        internal static Object Clone(Object orig, Transform parent, bool worldStays, Vector3? pos, Quaternion rot)
+        internal static Object Clone(Object orig, Transform parent, bool worldStays)
         {
             var src = orig as GameObject ?? (orig as Component)?.go;
             if (src is null)
@@ -375,8 +364,7 @@ namespace UnityEngine
             var pairs = new List<Component>();
             var clone = Build(src, parent, map, pairs);
             clone.name = src.name + "(Clone)";
-            if (pos.HasValue) { clone.tr.position = pos.Value; clone.tr.rotation = rot; }
-            else if (parent is null || worldStays) { clone.tr.position = src.tr.position; clone.tr.rotation = src.tr.rotation; }
+            if (parent is null || worldStays) { clone.tr.position = src.tr.position; clone.tr.rotation = src.tr.rotation; }
             foreach (var s in pairs) CopyFields(s, map[s], map);
             if (clone.activeInHierarchy) Activate(clone);
             return (Object)map[orig];

@@ -38,15 +38,11 @@ namespace UnityEngine
             (target as GameObject ?? ((Component)target).go).tr.root.go.keep = true;
 
         public static T Instantiate<T>(T original) where T : Object =>
-            (T)EngineLoop.Clone(original, null, false, null, default);
+            (T)EngineLoop.Clone(original, null, false);
         public static T Instantiate<T>(T original, Transform parent) where T : Object =>
-            (T)EngineLoop.Clone(original, parent, false, null, default);
+            (T)EngineLoop.Clone(original, parent, false);
         public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object =>
-            (T)EngineLoop.Clone(original, parent, instantiateInWorldSpace, null, default);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            (T)EngineLoop.Clone(original, null, true, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)EngineLoop.Clone(original, parent, true, position, rotation);
+            (T)EngineLoop.Clone(original, parent, instantiateInWorldSpace);
     }
 
     public sealed class GameObject : Object
@@ -60,10 +56,6 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false, null) { }
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
 
         // Links into the hierarchy without any lifecycle call (also used by Instantiate).
         internal GameObject(string name, bool rect, Transform parent)
@@ -206,7 +198,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
         public T[] GetComponentsInParent<T>() => go.GetComponentsInParent<T>();
-        public void SendMessage(string methodName, object value = null) => go.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -240,9 +231,7 @@ namespace UnityEngine
             return r == null ? null : EngineLoop.StartCo(this, r, methodName);
         }
         public void StopCoroutine(IEnumerator routine) => EngineLoop.StopCo(this, c => c.routine == routine);
-        public void StopCoroutine(Coroutine routine) => EngineLoop.StopCo(this, c => c == routine);
         public void StopCoroutine(string methodName) => EngineLoop.StopCo(this, c => c.name == methodName);
         public void StopAllCoroutines() => EngineLoop.StopCo(this, c => true);
-        public static void print(object message) => Debug.Log(message);
     }
 }

@@ -30,7 +30,6 @@ namespace UnityEngine
         public IEnumerator GetEnumerator() { for (int i = 0; i < children.Count; i++) yield return children[i]; }
 
         public Vector3 localPosition { get => lp; set => lp = value; }
-        public Quaternion localRotation { get => lr; set => lr = value; }
         public Vector3 localScale { get => ls; set => ls = value; }
         public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
 
@@ -50,8 +49,6 @@ namespace UnityEngine
             get { var s = parent_ is null ? Vector3.one : parent_.lossyScale; return new Vector3(s.x * ls.x, s.y * ls.y, s.z * ls.z); }
         }
         public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         // World matrix = parent's world matrix * local TRS.
         public Matrix4x4 localToWorldMatrix
@@ -59,10 +56,7 @@ namespace UnityEngine
             get { var m = Matrix4x4.TRS(lp, lr, ls); return parent_ is null ? m : parent_.localToWorldMatrix * m; }
         }
         public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
-        public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
         public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         public void Translate(Vector3 translation, Space relativeTo = Space.Self) =>
             position += relativeTo == Space.World ? translation : rotation * translation;
@@ -73,12 +67,6 @@ namespace UnityEngine
             else rotation = (q * rotation).normalized;
         }
         public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) => Rotate(new Vector3(x, y, z), relativeTo);
-        public void LookAt(Transform target) => LookAt(target.position);
-        public void LookAt(Vector3 worldPosition)
-        {
-            var d = worldPosition - position;
-            if (d != Vector3.zero) rotation = Quaternion.LookRotation(d);
-        }
 
         // Path of child names separated by '/'; finds inactive children too.
         public Transform Find(string n)
@@ -115,7 +103,6 @@ namespace UnityEngine
             EngineLoop.ActivationChanged(go, was);
         }
 
-        public int GetSiblingIndex() => parent_ is null ? EngineLoop.roots.IndexOf(go) : parent_.children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             if (parent_ is null)
@@ -130,7 +117,6 @@ namespace UnityEngine
             }
         }
         public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
     }
 
     // anchoredPosition is the local position's x, y; rect is sizeDelta around the pivot.

@@ -56,26 +56,14 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
-    }
-
     public static class SceneManager
     {
         /// <summary>Set by the host: builds the scene's objects (what Unity loads from the scene file).</summary>
         public static Action SceneBuilder;
-        static Scene active = new Scene { name = "Main", buildIndex = 0 };
-
-        public static Scene GetActiveScene() => active;
-        public static void LoadScene(int buildIndex) => Load(new Scene { name = buildIndex == 0 ? "Main" : buildIndex.ToString(), buildIndex = buildIndex });
-        public static void LoadScene(string name) => Load(new Scene { name = name, buildIndex = name == "Main" ? 0 : -1 });
 
         // The game has one scene: every load clears it (keeping DontDestroyOnLoad objects) and builds it again.
-        static void Load(Scene scene)
+        public static void LoadScene(int buildIndex)
         {
-            active = scene;
             EngineLoop.ClearScene();
             SceneBuilder?.Invoke();
         }
@@ -84,16 +72,6 @@ namespace UnityEngine.SceneManagement
 
 namespace UnityEngine.Networking
 {
-    /// <summary>No network here: a request ends at once with a connection error.</summary>
-    public class UnityWebRequest : IDisposable
-    {
-        public readonly string url;
-        public bool isDone { get; private set; }
-        public bool isNetworkError => isDone;
-        public string error => isDone ? "Cannot connect to destination host" : null;
-        UnityWebRequest(string url) { this.url = url; }
-        public static UnityWebRequest Get(string url) => new UnityWebRequest(url);
-        public object SendWebRequest() { isDone = true; Debug.Log("UnityWebRequest " + url + ": " + error); return null; }
-        public void Dispose() { }
-    }
+    // Nothing in the game makes a request; the type keeps the namespace that src/Assembly-CSharp.cs names in a using.
+    public class UnityWebRequest { }
 }

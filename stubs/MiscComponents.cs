@@ -54,7 +54,6 @@ namespace UnityEngine
     public class TrailRenderer : Renderer
     {
         public float time = 5f;
-        public void Clear() { }
     }
 
     public class MeshFilter : Component
@@ -105,10 +104,8 @@ namespace UnityEngine
     {
         string playing;
         public string clipName = "";
-        public bool isPlaying => playing != null;
         public bool Play() => Play(clipName);
         public bool Play(string name) { playing = name; return true; }
-        public void Stop() { playing = null; }
         public void Stop(string name) { if (playing == name) playing = null; }
     }
 

@@ -32,14 +32,9 @@ namespace UnityEngine
 
         static void Set(string key, object value) { Store[key] = value; Save(); }
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
 
         public static int GetInt(string key, int defaultValue = 0) => Store.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Store.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Store.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-        public static bool HasKey(string key) => Store.ContainsKey(key);
-        public static void DeleteKey(string key) { Store.Remove(key); Save(); }
-        public static void DeleteAll() { Store.Clear(); Save(); }
     }
 }

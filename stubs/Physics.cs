@@ -11,7 +11,6 @@ namespace UnityEngine
         public bool enabled = true;
         public bool isTrigger;
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
-        public Bounds bounds => Shape(out Bounds b) ? b : new Bounds(transform.position, Vector3.zero);
 
         /// <summary>The collider's world axis-aligned box; false when it has no shape.</summary>
         internal virtual bool Shape(out Bounds b) { b = default; return false; }
@@ -56,15 +55,12 @@ namespace UnityEngine
         public Vector3 velocity, centerOfMass;
         public bool useGravity = true, isKinematic;
         public RigidbodyConstraints constraints;
-        public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-        public void MovePosition(Vector3 p) => transform.position = p;
     }
 
     public struct ContactPoint
     {
         public Vector3 point;
-        public Collider thisCollider, otherCollider;
     }
 
     /// <summary>What a behaviour is told about the other side of a collision.</summary>
@@ -74,16 +70,12 @@ namespace UnityEngine
         public Rigidbody rigidbody;
         public ContactPoint[] contacts;
         public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider.gameObject;
-        public Transform transform => gameObject.transform;
-        public ContactPoint GetContact(int index) => contacts[index];
     }
 
     public struct RaycastHit
     {
         public Vector3 point;
         public float distance;
-        public Collider collider;
-        public Transform transform => collider != null ? collider.transform : null;
     }
 
     public static class Physics
@@ -123,7 +115,7 @@ namespace UnityEngine
                 if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
                 c.Shape(out Bounds b);
                 if (b.Contains(ray.origin) || !b.IntersectRay(ray, out float d) || d > maxDistance || hit && d >= hitInfo.distance) continue;
-                hitInfo = new RaycastHit { point = ray.GetPoint(d), distance = d, collider = c };
+                hitInfo = new RaycastHit { point = ray.GetPoint(d), distance = d };
                 hit = true;
             }
             return hit;
@@ -216,7 +208,7 @@ namespace UnityEngine
             {
                 collider = other,
                 rigidbody = other.attachedRigidbody,
-                contacts = new[] { new ContactPoint { point = point, thisCollider = self, otherCollider = other } },
+                contacts = new[] { new ContactPoint { point = point } },
             };
         }
 

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine's UI events: UnityEvent/UnityAction, EventSystem, pointer data, handler interfaces and EventTrigger.
 using System.Collections.Generic;
-using UnityEngine.UI;
 
 namespace UnityEngine.Events
 {
@@ -11,8 +10,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke() { foreach (UnityAction c in calls.ToArray()) c(); }
     }
 
@@ -20,8 +17,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in calls.ToArray()) c(arg0); }
     }
 }
@@ -32,7 +27,6 @@ namespace UnityEngine.EventSystems
 
     public interface IEventSystemHandler { }
     public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
-    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
@@ -48,11 +42,8 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left, Right, Middle }
-        public Vector2 position, pressPosition, delta;
-        public GameObject pointerEnter, pointerPress, pointerDrag;
+        public Vector2 position, pressPosition;
         public RaycastResult pointerCurrentRaycast;
-        public InputButton button;
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
     }
 
@@ -66,26 +57,12 @@ namespace UnityEngine.EventSystems
         public static EventSystem current { get; set; }
 
         void OnEnable() => current = this;
-
-        /// <summary>The UI objects under the pointer, top-most first, from every enabled GraphicRaycaster.</summary>
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
-        {
-            raycastResults.Clear();
-            foreach (GraphicRaycaster r in GraphicRaycaster.all.ToArray()) r.Raycast(eventData, raycastResults);
-        }
-
-        public bool IsPointerOverGameObject()
-        {
-            var results = new List<RaycastResult>();
-            RaycastAll(new PointerEventData(this) { position = Input.mousePosition }, results);
-            return results.Count > 0;
-        }
     }
 
     public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, BeginDrag, EndDrag }
 
     /// <summary>Passes each pointer event to the callbacks listed for its type.</summary>
-    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler,
+    public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler,
         IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IDropHandler
     {
         public class TriggerEvent : UnityEngine.Events.UnityEvent<BaseEventData> { }
@@ -106,8 +83,6 @@ namespace UnityEngine.EventSystems
                 if (e.eventID == id) e.callback.Invoke(eventData);
         }
 
-        public virtual void OnPointerEnter(PointerEventData eventData) => Execute(EventTriggerType.PointerEnter, eventData);
-        public virtual void OnPointerExit(PointerEventData eventData) => Execute(EventTriggerType.PointerExit, eventData);
         public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
         public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
         public virtual void OnPointerClick(PointerEventData eventData) => Execute(EventTriggerType.PointerClick, eventData);

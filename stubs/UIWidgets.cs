@@ -121,11 +121,6 @@ namespace UnityEngine.UI
     /// <summary>Finds the graphics under this canvas that contain the pointer's screen position.</summary>
     public class GraphicRaycaster : UIBehaviour
     {
-        internal static readonly List<GraphicRaycaster> all = new List<GraphicRaycaster>();
-
-        void OnEnable() => all.Add(this);
-        void OnDisable() => all.Remove(this);
-
         public void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
             Graphic[] graphics = GetComponentsInChildren<Graphic>();

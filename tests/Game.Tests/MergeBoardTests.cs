@@ -12,7 +12,7 @@ public class MergeBoardTests
 
     static void Drag(int from, string to) => Scene.Do($"drag {Slots}[{from}]/CarItem(Clone) {to}");
     static void Merge(int from, int to) => Drag(from, $"{Slots}[{to}]");
-    static string Main(string text) => Scene.Text("Canvas/MainPanel/" + text);
+    static string MainText(string text) => Scene.Text("Canvas/MainPanel/" + text);
     static string Tip() => Scene.Text("Canvas/TipManager/tipTxt");
     static string Away(int seconds) => DateTime.Now.AddSeconds(-seconds).Ticks.ToString();
     static int[] Boxes() => SlotPanel.Instance.slotList.Select(s => s.boxType).ToArray();
@@ -36,21 +36,21 @@ public class MergeBoardTests
         Scene.Do("click Canvas/FirstStart/hasRead");
         Scene.Do("call Canvas/FirstStart FirstStart.FirstStartGame");
         Assert.False(Scene.Find("Canvas/FirstStart").activeSelf);
-        Assert.Equal(("0", "0", "8/s"), (Main("coinTxt"), Main("diamondTxt"), Main("outputSpeedTxt")));
+        Assert.Equal(("0", "0", "8/s"), (MainText("coinTxt"), MainText("diamondTxt"), MainText("outputSpeedTxt")));
         Merge(0, 1);
         Scene.Do("click Canvas/NewCarPanel/rewardBtn");
 
         Restart("huawei", ("IsHaveSuperPackage", 1), ("LastOnlineTime", Away(3600)));
         Assert.False(Scene.Find("Canvas/FirstStart").activeSelf);
         Assert.Equal(new[] { 0, 2, 0, 0, 0, 0 }, Scene.Board());
-        Assert.Equal("52", Main("diamondTxt"));
+        Assert.Equal("52", MainText("diamondTxt"));
         Assert.Equal("11.52k", Scene.Text("Canvas/OfflineRewardPanel/rewardText"));
         var coins = GameData.Instance.coinNum;
         Scene.Do("click Canvas/OfflineRewardPanel/rewardBtn");
         Assert.InRange(GameData.Instance.coinNum - coins, 11520, 11529);
 
         Restart("oppo", ("LastOnlineTime", Away(3600)));
-        Assert.Equal("52", Main("diamondTxt"));
+        Assert.Equal("52", MainText("diamondTxt"));
         coins = GameData.Instance.coinNum;
         Scene.Do("click Canvas/OfflineRewardPanel/doubleBtn");
         Assert.InRange(GameData.Instance.coinNum - coins, 23040, 23059);
@@ -69,7 +69,7 @@ public class MergeBoardTests
         Assert.False(Scene.Find(Items + "[1]/lockObj").activeSelf);
         Assert.True(Scene.Find(Items + "[2]/lockObj").activeSelf);
         Scene.Do("click Canvas/NewCarPanel/rewardBtn");
-        Assert.Equal("2", Main("diamondTxt"));
+        Assert.Equal("2", MainText("diamondTxt"));
 
         Drag(1, Slots + "[4]");
         Assert.Equal(new[] { 0, 0, 0, 0, 2, 0 }, Scene.Board());
@@ -87,7 +87,7 @@ public class MergeBoardTests
         }
         Assert.True(Scene.Find("Canvas/CritPanel/panelBg").activeSelf);
         Assert.Equal(("Lv3", "Lv4"), (Scene.Text("Canvas/CritPanel/panelBg/panel/nowTxt"), Scene.Text("Canvas/CritPanel/panelBg/panel/targetTxt")));
-        Assert.Equal("18", Main("critTxt"));
+        Assert.Equal("18", MainText("critTxt"));
         Scene.Do("click Canvas/CritPanel/panelBg/panel/GetBtn");
 
         Drag(Array.IndexOf(Scene.Board(), 4), "Canvas/SlotPanel/trashObj");
@@ -135,15 +135,15 @@ public class MergeBoardTests
         Scene.Do("click Canvas/MainPanel/QuickBuyBtn");
         Assert.Equal("金币不足", Tip());
         Scene.Do("wait 8");
-        Assert.Equal(("104", "Lv.1 100"), (Main("coinTxt"), Main("quickBuyPriceTxt")));
+        Assert.Equal(("104", "Lv.1 100"), (MainText("coinTxt"), MainText("quickBuyPriceTxt")));
         Scene.Do("click Canvas/MainPanel/QuickBuyBtn");
-        Assert.Equal(("4", "12/s", "Lv.1 108"), (Main("coinTxt"), Main("outputSpeedTxt"), Main("quickBuyPriceTxt")));
+        Assert.Equal(("4", "12/s", "Lv.1 108"), (MainText("coinTxt"), MainText("outputSpeedTxt"), MainText("quickBuyPriceTxt")));
         for (int i = 0; i < 3; i++) Scene.Do("key C");
         Scene.Do("click Canvas/MainPanel/QuickBuyBtn");
         Assert.Equal("没有多余空位", Tip());
 
         Restart(prefs: ("ActiveItem", "0-1-0-0-1-0"));
-        Assert.Equal(("48/s", "Lv.1 86"), (Main("outputSpeedTxt"), Main("quickBuyPriceTxt")));
+        Assert.Equal(("48/s", "Lv.1 86"), (MainText("outputSpeedTxt"), MainText("quickBuyPriceTxt")));
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -157,12 +157,12 @@ public class MergeBoardTests
         Assert.Equal(("钻石不足", 0), (Tip(), Slot.goldNum));
         Scene.Do("click " + Crit + "videoBtn");
         Scene.Do("wait 0.3");
-        Assert.Equal(("20", false), (Main("critTxt"), Scene.Find("Canvas/CritMechinePanel/panelBg").activeSelf));
+        Assert.Equal(("20", false), (MainText("critTxt"), Scene.Find("Canvas/CritMechinePanel/panelBg").activeSelf));
 
         Restart(prefs: ("DiamondsNum", "15"));
         Scene.Do("call Canvas/CritMechinePanel CritMechinePanel.OnEnter");
         Scene.Do("click " + Crit + "BuyBtn");
-        Assert.Equal(("5", "20", true), (Main("diamondTxt"), Main("critTxt"), Scene.Find("Canvas/MainPanel/critObj").activeSelf));
+        Assert.Equal(("5", "20", true), (MainText("diamondTxt"), MainText("critTxt"), Scene.Find("Canvas/MainPanel/critObj").activeSelf));
         Assert.Empty(EngineLoop.Exceptions);
     }
 

@@ -132,18 +132,20 @@ public static class Program
     }
 
     /// <summary>Calls a public method of a component on the object, the arguments converted to its parameter types;
-    /// for a field or property (e.g. InputField.text) sets it to the rest of the line.</summary>
+    /// InputField.text is typed into, set to the rest of the line. Other fields and properties are the game's state: refused.</summary>
     static void Call(GameObject go, string target, string[] args)
     {
         var dot = target.LastIndexOf('.');
         var comp = go.GetComponents<Component>().First(c => c.GetType().Name == target.Substring(0, dot));
         var name = target.Substring(dot + 1);
-        var member = comp.GetType().GetMember(name).FirstOrDefault(x => x is FieldInfo || x is PropertyInfo);
-        if (member != null)
+        if (comp is InputField field && name == "text")
         {
-            var type = member is FieldInfo f ? f.FieldType : ((PropertyInfo)member).PropertyType;
-            var value = Convert.ChangeType(string.Join(" ", args), type, CultureInfo.InvariantCulture);
-            if (member is FieldInfo field) field.SetValue(comp, value); else ((PropertyInfo)member).SetValue(comp, value);
+            field.text = string.Join(" ", args);
+            return;
+        }
+        if (comp.GetType().GetMember(name).Any(x => x is FieldInfo || x is PropertyInfo))
+        {
+            Console.WriteLine("! " + target + " is not a method; call sets no field but InputField.text");
             return;
         }
         var m = comp.GetType().GetMethods().First(x => x.Name == name && x.GetParameters().Length >= args.Length
@@ -154,8 +156,8 @@ public static class Program
         if (m.ReturnType != typeof(void)) Console.WriteLine("= " + result);
     }
 
-    /// <summary>Prints the object's state and components, then under it every Text, every Image's sprite and every
-    /// object with game scripts or switched off, by path.</summary>
+    /// <summary>Prints the object's state and components, then under it every Text, every Image's sprite, every mesh
+    /// and every object with game scripts or switched off, by path.</summary>
     static void Show(GameObject go)
     {
         Console.WriteLine("[" + go.name + "] " + (go.activeInHierarchy ? "active" : go.activeSelf ? "inactive parent" : "inactive")
@@ -172,7 +174,7 @@ public static class Program
             }
             var info = string.Join(" ", t.GetComponents<Component>().Select(c => c is Text x ? (x.enabled ? "" : "(hidden) ") + "\"" + x.text + "\"" : c is InputField f ? "<InputField \"" + f.text + "\">"
                 : c is Toggle g ? "<Toggle " + (g.isOn ? "on" : "off") + ">" : c is Button b ? (b.interactable ? "<Button>" : "<Button disabled>")
-                : c is Image i && i.sprite != null ? "[" + i.sprite.name + "]" : c is MonoBehaviour && !(c is UnityEngine.EventSystems.UIBehaviour) && t != go.transform ? c.GetType().Name : null)
+                : c is Image i && i.sprite != null ? "[" + i.sprite.name + "]" : c is MeshRenderer ? "<mesh at " + t.position + ">" : c is MonoBehaviour && !(c is UnityEngine.EventSystems.UIBehaviour) && t != go.transform ? c.GetType().Name : null)
                 .Where(x => x != null));
             if (info != "" || !t.gameObject.activeSelf && t != go.transform) Console.WriteLine("  " + (t == go.transform ? "." : string.Join("/", path)) + (t.gameObject.activeSelf ? "" : " (off)") + (info == "" ? "" : ": " + info));
         }

@@ -118,7 +118,9 @@ public static class SceneBuilder
         mapCtl.speedCubePerfab = Pad("SS_SpeedCube");
         mapCtl.speedCubePerfabLeft = Pad("SS_SpeedCubeLeft");
         mapCtl.speedCubePerfabMid = Pad("SS_SpeedCubeMid");
-        map.GetComponentInChildren<MusicEff>(true).carTransform = car.transform;
+        var music = map.GetComponentInChildren<MusicEff>(true);
+        (music.carTransform, music.radius) = (car.transform, 4);
+        (music.musicPrefabLeft, music.musicPrefabRight) = (Prefab("MusicLeft:MeshFilter+MeshRenderer"), Prefab("MusicRight:MeshFilter+MeshRenderer"));
         var builds = map.GetComponentInChildren<BuildCreater>(true);
         builds.treedis = 10;
         builds.Trees = new List<GameObject> { Prefab("Tree1"), Prefab("Tree2") };
@@ -187,6 +189,11 @@ public static class SceneBuilder
         var gamePanel = canvas.GetComponentInChildren<GamePanel>(true);
         gamePanel.continuePanel = canvas.transform.Find("GamePanel/continuePanel").gameObject;
         gamePanel.continueBtn = gamePanel.continuePanel.GetComponentInChildren<Button>(true);
+        // The arrow toward an opponent: its image, then the distance text SyncPos writes (child 1).
+        var arrow = Prefab("Arrow:RectTransform+Image");
+        Make(arrow, "Image:Image");
+        Make(arrow, "Distance:Text");
+        gamePanel.ArrayArrow = new[] { (RectTransform)arrow.transform };
         canvas.GetComponentInChildren<MultiResultPanel>(true).rankItems = Enumerable.Range(0, 11)
             .Select(i => Make(canvas.transform.Find("MultiResultPanel").gameObject, "rankItems" + i + ":RankItem").GetComponent<RankItem>()).ToArray();
 

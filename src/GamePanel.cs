@@ -595,6 +595,8 @@ public class GamePanel : BasePanel
     /// <param name="carTrans"></param>
     public void AddNPC(Transform carTrans, CarItem carItem)
     {
+        // One arrow per car, taking the templates in turn; SyncPos places it and shows it.
+        tips.Add(carTrans, Instantiate(ArrayArrow[tips.Count % ArrayArrow.Length], transform));
     }
 
 

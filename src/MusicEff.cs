@@ -83,10 +83,20 @@ public class MusicEff : MonoBehaviour
 
     public void AddPointLeftDir0(Vector3 start, Vector3 end)
     {
+        // One point every radius units from start, as BuildCreater lays its trees; Dir 0 runs along +x.
+        for (int i = 0; i < (int)((end.x - start.x) / radius); i++)
+        {
+            AddPointLeft(start + Vector3.right * radius * i);
+        }
     }
 
     public void AddPointLeftDir1(Vector3 start, Vector3 end)
     {
+        // Dir 1 runs along -z.
+        for (int i = 0; i < (int)((start.z - end.z) / radius); i++)
+        {
+            AddPointLeft(start + Vector3.back * radius * i);
+        }
     }
 
     public void AddPointRight(Vector3 point)
@@ -100,10 +110,18 @@ public class MusicEff : MonoBehaviour
 
     public void AddPointRightDir0(Vector3 start, Vector3 end)
     {
+        for (int i = 0; i < (int)((end.x - start.x) / radius); i++)
+        {
+            AddPointRight(start + Vector3.right * radius * i);
+        }
     }
 
     public void AddPointRightDir1(Vector3 start, Vector3 end)
     {
+        for (int i = 0; i < (int)((start.z - end.z) / radius); i++)
+        {
+            AddPointRight(start + Vector3.back * radius * i);
+        }
     }
 
     public void ClearAll()

@@ -9,7 +9,7 @@ namespace DG.Tweening
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T pNewValue);
 
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic, InQuart, OutQuart, InOutQuart, InBack, OutBack }
+    public enum Ease { Unset, Linear, OutQuad, InCubic, InOutQuart, InBack, OutBack }
     public enum LoopType { Restart, Yoyo }
     public enum RotateMode { Fast, FastBeyond360 }
 
@@ -30,18 +30,18 @@ namespace DG.Tweening
             }
         }
 
-        public static int KillAll(bool complete = false)
+        public static int KillAll()
         {
             Tween[] all = tweens.ToArray();
-            foreach (Tween t in all) t.Kill(complete);
+            foreach (Tween t in all) t.Kill();
             return all.Length;
         }
 
-        public static int Kill(object targetOrId, bool complete = false)
+        public static int Kill(object targetOrId)
         {
             int n = 0;
             foreach (Tween t in tweens.ToArray())
-                if (t.active && Equals(t.target, targetOrId)) { t.Kill(complete); n++; }
+                if (t.active && Equals(t.target, targetOrId)) { t.Kill(); n++; }
             return n;
         }
 
@@ -67,21 +67,13 @@ namespace DG.Tweening
             switch (t.ease)
             {
                 case Ease.Linear: return x;
-                case Ease.InQuad: return x * x;
-                case Ease.InOutQuad: return InOut(x, 2);
                 case Ease.InCubic: return x * x * x;
-                case Ease.OutCubic: return 1 - (1 - x) * (1 - x) * (1 - x);
-                case Ease.InOutCubic: return InOut(x, 3);
-                case Ease.InQuart: return x * x * x * x;
-                case Ease.OutQuart: return 1 - (1 - x) * (1 - x) * (1 - x) * (1 - x);
-                case Ease.InOutQuart: return InOut(x, 4);
+                case Ease.InOutQuart: return x < 0.5f ? 8 * x * x * x * x : 1 - 8 * (float)Math.Pow(1 - x, 4);
                 case Ease.InBack: return x * x * ((s + 1) * x - s);
                 case Ease.OutBack: x -= 1; return x * x * ((s + 1) * x + s) + 1;
                 default: return 1 - (1 - x) * (1 - x); // OutQuad, DOTween's default
             }
         }
-
-        static float InOut(float x, int p) => x < 0.5f ? 0.5f * (float)Math.Pow(2 * x, p) : 1 - 0.5f * (float)Math.Pow(2 - 2 * x, p);
     }
 
     /// <summary>A running animation. Time runs after the delay through each loop of <c>duration</c>.</summary>
@@ -147,20 +139,13 @@ namespace DG.Tweening
             return DOTween.Evaluate(this, x);
         }
 
+        /// <summary>Stops the tween where it is; the game only passes complete = false.</summary>
         public void Kill(bool complete = false)
         {
             if (!active) return;
-            if (complete && !this.complete && loops >= 0) Complete();
             active = false;
             playing = false;
             DOTween.tweens.Remove(this);
-        }
-
-        public void Complete()
-        {
-            if (!active || complete || loops < 0) return;
-            delayLeft = 0;
-            Advance(Span * 2 + 1);
         }
 
         public bool IsPlaying() => active && playing;

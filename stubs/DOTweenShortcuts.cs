@@ -77,6 +77,6 @@ namespace DG.Tweening
             => DOTween.To(target, () => target.backgroundColor, v => target.backgroundColor = v, endValue, duration, C);
 
         /// <summary>Kills the tweens started on this component (a transform's shortcuts target the transform).</summary>
-        public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
+        public static int DOKill(this Component target) => DOTween.Kill(target);
     }
 }

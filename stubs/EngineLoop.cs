@@ -13,8 +13,6 @@ namespace UnityEngine
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public sealed class Coroutine : YieldInstruction
     {
@@ -24,7 +22,6 @@ namespace UnityEngine
         internal bool done;
         internal int frame, wait;
         internal double until;
-        internal List<Coroutine> waiters;
     }
 
     public static class Time
@@ -52,7 +49,7 @@ namespace UnityEngine
     public static class EngineLoop
     {
         public const float FrameTime = 1f / 60f;
-        const int Frame = 0, Seconds = 1, Fixed = 3, EndOfFrame = 4, Child = 5;
+        const int Frame = 0, Seconds = 1;
 
         internal static readonly List<GameObject> roots = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
@@ -80,16 +77,13 @@ namespace UnityEngine
                 Time.fixedNow += Time.fixedDeltaTime;
                 Broadcast("FixedUpdate");
                 Guard(() => Physics.Simulate(Time.fixedDeltaTime));
-                RunCoroutines(Fixed);
             }
             Time.inFixed = false;
             RunStarts();
             Broadcast("Update");
-            RunCoroutines(Frame);
+            RunCoroutines();
             Guard(() => DG.Tweening.DOTween.Step(Time.deltaTime, Time.unscaledDeltaTime));
             Broadcast("LateUpdate");
-            ProcessDestroys();
-            RunCoroutines(EndOfFrame);
             ProcessDestroys();
             behaviours.RemoveAll(b => b.destroyed);
             coroutines.RemoveAll(c => c.done);
@@ -257,43 +251,16 @@ namespace UnityEngine
             if (!more)
             {
                 c.done = true;
-                if (c.waiters != null) foreach (var w in c.waiters) if (!w.done) Advance(w);
                 return;
             }
             c.wait = Frame;
-            switch (c.routine.Current)
-            {
-                case WaitForSeconds w: c.wait = Seconds; c.until = (Time.inFixed ? Time.fixedNow : Time.now) + w.seconds; break;
-                case WaitForFixedUpdate _: c.wait = Fixed; break;
-                case WaitForEndOfFrame _: c.wait = EndOfFrame; break;
-                case Coroutine child: WaitFor(c, child); break;
-                case IEnumerator e: WaitFor(c, StartCo(c.owner, e, null)); break;
-            }
+            if (c.routine.Current is WaitForSeconds w) { c.wait = Seconds; c.until = (Time.inFixed ? Time.fixedNow : Time.now) + w.seconds; }
         }
 
-        static void WaitFor(Coroutine c, Coroutine child)
-        {
-            if (child == null || child.done) return;
-            c.wait = Child;
-            (child.waiters ??= new List<Coroutine>()).Add(c);
-        }
-
-        static void RunCoroutines(int phase)
+        static void RunCoroutines()
         {
             foreach (var c in coroutines.ToArray())
-            {
-                if (c.done) continue;
-                bool later = c.frame != Time.frameCount && phase == Frame;
-                bool ready = c.wait switch
-                {
-                    Frame => later,
-                    Seconds => later && Time.now + 1e-5 >= c.until,
-                    Fixed => phase == Fixed,
-                    EndOfFrame => phase == EndOfFrame,
-                    _ => false,
-                };
-                if (ready) Advance(c);
-            }
+                if (!c.done && c.frame != Time.frameCount && (c.wait == Frame || Time.now + 1e-5 >= c.until)) Advance(c);
         }
 
         // ---- destroy ----

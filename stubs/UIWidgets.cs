@@ -75,15 +75,7 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable, IPointerClickHandler
     {
-        public class ToggleEvent : UnityEvent<bool> { }
-        public ToggleEvent onValueChanged = new ToggleEvent();
-        bool on;
-
-        public bool isOn
-        {
-            get => on;
-            set { if (on == value) return; on = value; onValueChanged.Invoke(on); }
-        }
+        public bool isOn;
 
         public void OnPointerClick(PointerEventData eventData)
         {

@@ -226,21 +226,24 @@ public class MenuTests
     public void TreesLineTheBuiltTrackAndThePlaneCoinsAndMusicPointsMove()
     {
         Scene.Start();
+        GameData.Instance.currentLevelID = 4;
         Scene.Do("click Canvas/MainPanel/StartBtn");
-        Scene.Do("click Canvas/GuidePanel/playBtn");
         var trees = Scene.Find("Map/BuildCreater").GetComponent<BuildCreater>().PointList;
         Assert.NotEmpty(trees);
         Assert.All(trees, t => Assert.Contains(t.name, new[] { "Tree1(Clone)", "Tree2(Clone)" }));
+        var music = Scene.Find("Map/MusicEff").GetComponent<MusicEff>().PointList;
+        Assert.Equal(new Vector3(4, 0, 0), music[1].position - music[0].position);   // a point every radius along each edge
+        Assert.Contains(music, p => p.name == "MusicRight(Clone)");
         Scene.Do("wait 4");
         Vector3 cam = Scene.Find("Main Camera").transform.position, plane = Scene.Find("PlaneEnd").transform.position;
         Assert.True(cam.x != 0 && plane == new Vector3(cam.x, -3, cam.z));
-
-        var music = Scene.Find("Map/MusicEff").GetComponent<MusicEff>();
-        var car = Scene.Find("CarParent").transform.position;
-        music.AddPointLeft(car - Vector3.forward * 5);
-        music.AddPointRight(car + Vector3.right * 100);
-        Scene.Do("wait 1");
-        Assert.True(music.PointList[0].localScale.y < 0.01f && music.PointList[1].localScale.y == 1); // silent spectrum: the near one flattens
+        // The silent spectrum flattens the points near the car; those at the far end are never touched.
+        Assert.Contains(music, p => p.localScale.y < 0.01f);
+        Assert.Equal(1, music.Last().localScale.y);
+        foreach (var line in new[] { "press", "wait 2.5", "release", "wait 3.5" })   // drifts off the straight and drops
+            Scene.Do(line);
+        Scene.Do("click Canvas/ResultPanel/mainBtn");
+        Assert.Empty(music);
 
         Scene.Start();
         Scene.Do("click Canvas/MainPanel/ChallengeBtn");

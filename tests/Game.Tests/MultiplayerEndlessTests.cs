@@ -46,10 +46,20 @@ public class MultiplayerEndlessTests
         var crown = Car.mapCreater.crownObj;
         Assert.True(crown.activeSelf);
         Assert.Equal(ai.transform.position.x, crown.transform.position.x, 1);   // the AI starts 7 ahead and leads
+        var tips = Scene.Find("Canvas/GamePanel").GetComponent<GamePanel>().tips;
+        var arrow = tips[ai.transform];   // one arrow per AI car, hidden while the car is on screen
+        Assert.Single(tips);
+        Assert.False(arrow.gameObject.activeSelf);
 
-        foreach (var line in new[] { "wait 2.44", "press", "wait 1.98", "release", "wait 2.24", "press", "wait 6", "release" })
+        foreach (var line in new[] { "wait 2.44", "press", "wait 1.98", "release", "wait 2.24", "press", "wait 1.73" })
+            Scene.Do(line);
+        Assert.True(arrow.gameObject.activeSelf);   // the AI behind, off screen: on the canvas edge, with its distance
+        Assert.Equal((ai.transform.position - Car.transform.position).magnitude.ToString("f1") + "m", arrow.GetChild(1).GetComponent<UnityEngine.UI.Text>().text);
+        foreach (var line in new[] { "wait 4.23", "release" })
             Scene.Do(line);
         Assert.True(Car.isFinish);
+        Assert.Empty(tips);
+        Assert.True(arrow == null);
         var result = Scene.Find("Canvas/MultiResultPanel");
         Assert.True(result.activeSelf);
         Assert.Equal("第 1 名", Scene.Text("Canvas/MultiResultPanel/resultTxt"));   // the AI missed a turn and fell

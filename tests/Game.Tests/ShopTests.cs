@@ -123,6 +123,12 @@ public class ShopTests
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal("10", Scene.Text("Canvas/MainPanel/tryCarTxt"));
 
+        GameData.Instance.currentLevelID = 2;
+        Scene.Do("call Canvas/ResultPanel ResultPanel.ChallengeSuccess");   // level 2 pays 2 diamonds
+        var won = Diamonds;
+        Scene.Do("call Canvas/ResultPanel ResultPanel.PayForReward");
+        Assert.Equal(10, Diamonds - won);
+
         Scene.Do("call MenuCanvas/ShowTipPanel/SkipPanel SkipPanel.SurePay");
         Assert.Equal(2, PlayerPrefs.GetInt("LastLevel"));
         Assert.Equal(2, GameManager.Instance.level);

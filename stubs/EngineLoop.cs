@@ -20,7 +20,7 @@ namespace UnityEngine
         internal IEnumerator routine;
         internal string name;
         internal bool done;
-        internal int frame, wait;
+        internal int frame;
         internal double until;
     }
 
@@ -49,7 +49,6 @@ namespace UnityEngine
     public static class EngineLoop
     {
         public const float FrameTime = 1f / 60f;
-        const int Frame = 0, Seconds = 1;
 
         internal static readonly List<GameObject> roots = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
@@ -253,14 +252,14 @@ namespace UnityEngine
                 c.done = true;
                 return;
             }
-            c.wait = Frame;
-            if (c.routine.Current is WaitForSeconds w) { c.wait = Seconds; c.until = (Time.inFixed ? Time.fixedNow : Time.now) + w.seconds; }
+            // A frame wait (null, 1) resumes next frame: until 0 has always passed.
+            c.until = c.routine.Current is WaitForSeconds w ? (Time.inFixed ? Time.fixedNow : Time.now) + w.seconds : 0;
         }
 
         static void RunCoroutines()
         {
             foreach (var c in coroutines.ToArray())
-                if (!c.done && c.frame != Time.frameCount && (c.wait == Frame || Time.now + 1e-5 >= c.until)) Advance(c);
+                if (!c.done && c.frame != Time.frameCount && Time.now + 1e-5 >= c.until) Advance(c);
         }
 
         // ---- destroy ----

@@ -216,11 +216,11 @@ public class BuyCarManager : MonoBehaviour {
     {
         var mFreeCarsData = Table<FreeCarsData>.Find(GameData.Instance.maxCarLevel);
 
-        // Random.Range(int,int) excludes the upper bound, and <= gives level 01 the values 0 to
-        // weight_01, one more than its weight.
+        // Random.Range(int,int) excludes the upper bound, and < gives level 01 the values 0 to
+        // weight_01 - 1, as many as its weight.
         int range = mFreeCarsData.random_weight_01 + mFreeCarsData.random_weight_02;
         int mCount = Random.Range(0, range);
-        if (mCount <= mFreeCarsData.random_weight_01)
+        if (mCount < mFreeCarsData.random_weight_01)
         {
             return mFreeCarsData.random_level_01;
         }
@@ -236,7 +236,7 @@ public class BuyCarManager : MonoBehaviour {
 
         int range = mFreeCarsData.random_weight_01 + mFreeCarsData.random_weight_02;
         int mCount = Random.Range(0, range);
-        if (mCount <= mFreeCarsData.random_weight_01)
+        if (mCount < mFreeCarsData.random_weight_01)
         {
             return mFreeCarsData.random_level_01;
         }

@@ -184,9 +184,6 @@ public class CarChallengeControl : MonoBehaviour
         }
         else
         {
-            // ChangeWeather's night case calls SetLightState(false), which tweens dirLight to
-            // white and the camera back to camColor, so this tween-free path is the only one here
-            // that switches the headlights on.
             dirLight.color = Color.white;
         }
 
@@ -265,7 +262,7 @@ public class CarChallengeControl : MonoBehaviour
                 UpdateWeather(0, true);
                 break;
             case WeatherType.night:
-                SetLightState(false);
+                SetLightState(true);
                 UpdateWeather(0, true);
                 break;
             //雨式

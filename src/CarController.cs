@@ -336,6 +336,8 @@ public class CarController : MonoBehaviour
         SetState(CarState.Invalid);
 
         curMoveSpeed = 0;
+        // A boost cut short by the fall ends here.
+        roadMaxSpeed = driftEndSpeed;
         roadNum = 0;
         isCanMove = false;
         transform.eulerAngles = new Vector3(0, 90, 0);
@@ -387,6 +389,7 @@ public class CarController : MonoBehaviour
         if (roaddata != null)
         {
             roadMaxSpeed = roaddata.speedmax;
+            driftEndSpeed = roadMaxSpeed;
             curMoveSpeed = Mathf.Clamp(curMoveSpeed, 0, roadMaxSpeed);
         }
         roadNum = 0;
@@ -514,7 +517,7 @@ public class CarController : MonoBehaviour
                 if (isready)
                 {
                     StopWheels();
-                    StopSmokePS();
+                    StartCoroutine(StopSmokePS());
                 }
 
                 return;
@@ -524,6 +527,7 @@ public class CarController : MonoBehaviour
 
             if (canSuperStart)
             {
+                StopCoroutine("EndDriftAddSpeed");
                 StartCoroutine("EndDriftAddSpeed");
             }
             if (carState == CarState.Fly)
@@ -850,6 +854,7 @@ public class CarController : MonoBehaviour
                     if (IsEndAddSpeed())//加速
                     {
                         Debug.Log("----------------成功漂移：------------------");
+                        StopCoroutine("EndDriftAddSpeed");
                         StartCoroutine("EndDriftAddSpeed");
                     }
                 }
@@ -866,6 +871,7 @@ public class CarController : MonoBehaviour
                     if (IsEndAddSpeed())//加速
                     {
                         Debug.Log("----------------成功漂移：------------------");
+                        StopCoroutine("EndDriftAddSpeed");
                         StartCoroutine("EndDriftAddSpeed");
              
                     }
@@ -1652,13 +1658,14 @@ public class CarController : MonoBehaviour
 
         StopDriftTrail();
 
-        // During a landing bounce the position isn't pulled back. Line 1506 still kills all tweens
-        // on carBox.
+        // During a landing bounce the position isn't pulled back. The kill below still ends the
+        // bounce, so the flag drops with it and the body is pulled back.
         if (!isShaking)
         {
             carBox.DOKill();
         }
         carBox.DOKill();
+        isShaking = false;
         if (!isShaking)
         {
             carBox.DOLocalMove(new Vector3(0, 0, 0), 0.5f);

@@ -185,6 +185,8 @@ public class EndLessMapUnit : MonoBehaviour
         {
             Destroy(needDescoins);
         }
+        Destroy(material);
+        Destroy(GetComponent<MeshFilter>().sharedMesh);
         Destroy(this.gameObject);
     }
 

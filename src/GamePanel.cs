@@ -388,7 +388,7 @@ public class GamePanel : BasePanel
         isContinueTimer = true;
         isContinue = false;
         continuePanel.SetActive(true);
-        StartCoroutine(ContinueTimer());
+        StartCoroutine("ContinueTimer");
     }
 
     /// <summary>
@@ -450,7 +450,7 @@ public class GamePanel : BasePanel
 
             TipManager.ins.ShowText("免费复活成功!");
 
-            StopCoroutine(ContinueTimer());
+            StopCoroutine("ContinueTimer");
             isContinue = true;
             if (GameContrl.gameModel == GameModel.GuanKa)
             {
@@ -476,7 +476,7 @@ public class GamePanel : BasePanel
             {
                 videoIcon.SetActive(true);
 
-                StopCoroutine(ContinueTimer());
+                StopCoroutine("ContinueTimer");
                 isContinue = true;
                 if (GameContrl.gameModel == GameModel.GuanKa)
                 {

@@ -36,9 +36,9 @@ public class Lightning : MonoBehaviour
             // exists.
             GameObject light = GameObject.Find("Directional Light");
             sunLight = light.GetComponent<Light>();
+            // Intensity is saved once, before the first flash, so EndLightning can restore it.
+            defaultValue = sunLight.intensity;
         }
-        // Intensity is saved before each flash so EndLightning can restore it.
-        defaultValue = sunLight.intensity;
         SetLight();
 
         SoundControl.Instance.PlaySound("sound_thunder", 1f);

@@ -1214,7 +1214,7 @@ public class MapCreater : MonoBehaviour
 
     void CreateMusicObj()
     {
-        if (roadCornerList == null || roadCornerList.Count == 0)
+        if (roadCornerList == null || roadCornerList.Count < 2)
             return;
         ////初始
         musicEff.AddPointLeftDir0(roadCornerList[0].insidePoint + Vector3.forward * 5,roadCornerList[1].outsidePoint+5*Vector3.right+Vector3.forward*5);
@@ -1251,7 +1251,7 @@ public class MapCreater : MonoBehaviour
 
     void Createbuilds()
     {
-        if (roadCornerList == null || roadCornerList.Count == 0)
+        if (roadCornerList == null || roadCornerList.Count < 2)
             return;
         ////初始
         buildCreater.AddPointLeftDir0(roadCornerList[0].insidePoint + Vector3.forward * 5, roadCornerList[1].outsidePoint + 5 * Vector3.right + Vector3.forward * 5);

@@ -75,9 +75,10 @@ public class MoneyPanel : BasePanel
         // state.
         this.panelRoot.localScale = Vector3.zero;
         CG = base.gameObject.GetOrAddComponent<CanvasGroup>();
-        // This kills a close fade that may still be running from OnExit; otherwise it would keep
-        // pulling alpha back to 0 while the panel opens.
+        // This kills a close fade and shrink that may still be running from OnExit; otherwise they
+        // would keep pulling alpha back to 0 and hide the panel while it opens.
         CG.DOKill();
+        this.panelRoot.DOKill();
         this.CG.alpha = 0f;
         // SetUpdate(true) runs the tween on unscaled time, so the panel still animates while the
         // game is paused with timeScale 0.
@@ -348,6 +349,7 @@ public class MoneyPanel : BasePanel
 
             BuyFuHuoPackageTime = DateTime.Now;
             HuaWeiVipController.ins.FuHuoPackage = true;
+            fuhuo_timer.gameObject.SetActive(true);
         };
         TJIap.Purchase(param);
 

@@ -52,11 +52,11 @@ public class MusicEff : MonoBehaviour
         // it visits 6, 7, 0, 1 and so on.
         for (int i = StartPoint; i < StartPoint + (EFLength * 2); i++)
         {
-            DOTween.Kill(PointList[(int)Mathf.Repeat(i, PointNum)]);
-            // Only points within 50 units of the car animate.
+            // Only points within 50 units of the car animate; a farther one keeps its running fall.
             if (Vector3.Distance(PointList[(int)Mathf.Repeat(i, PointNum)].transform.position,
                 carTransform.position) < 50)
             {
+                DOTween.Kill(PointList[(int)Mathf.Repeat(i, PointNum)]);
                 // The bin index runs from EFLength down to 0 and back up. With ShowLength 10 it
                 // reaches at most 19, within the 64 bins. Height rises to at most 1.2, then falls
                 // to 0.01 after 0.2 s.

@@ -43,11 +43,11 @@ public class NameCreater : MonoBehaviour
 
     public static string GetPlayerName()
     {
-        // An empty stored name is reset to the default, but this call still returns the empty
-        // string.
+        // An empty stored name is reset to the default, and the default is returned.
         var name = PlayerPrefs.GetString("PlayerName", "高手请改名");
         if (string.IsNullOrEmpty(name))
         {
+            name = "高手请改名";
             PlayerPrefs.SetString("PlayerName", "高手请改名");
         }
         return name;

@@ -40,5 +40,6 @@ public class NamePanel : MonoBehaviour
         string thename = NameCreater.GetName(1, 0)[0];
         inputField.text = thename;
         NameCreater.SetPlayerName(thename);
+        GameController.Instance.playName = thename;
     }
 }

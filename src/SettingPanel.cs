@@ -66,11 +66,11 @@ public class SettingPanel : BasePanel
         // Value 0 means on; the knob moves to x 50 for on and -50 for off.
         if (GameData.SoundOpen == 0)
         {
-            soundOpenTrans.DOAnchorPosX(50, 0.2f).SetEase(Ease.OutBack);
+            soundOpenTrans.DOAnchorPosX(50, 0.2f).SetEase(Ease.OutBack).SetUpdate(true);
         }
         else
         {
-            soundOpenTrans.DOAnchorPosX(-50, 0.2f).SetEase(Ease.OutBack);
+            soundOpenTrans.DOAnchorPosX(-50, 0.2f).SetEase(Ease.OutBack).SetUpdate(true);
         }
     }
 
@@ -92,11 +92,11 @@ public class SettingPanel : BasePanel
     {
         if (GameData.MusicOpen == 0)
         {
-            musicOpenTrans.DOAnchorPosX(50, 0.2f).SetEase(Ease.OutBack);
+            musicOpenTrans.DOAnchorPosX(50, 0.2f).SetEase(Ease.OutBack).SetUpdate(true);
         }
         else
         {
-            musicOpenTrans.DOAnchorPosX(-50, 0.2f).SetEase(Ease.OutBack);
+            musicOpenTrans.DOAnchorPosX(-50, 0.2f).SetEase(Ease.OutBack).SetUpdate(true);
         }
     }
 

@@ -424,13 +424,14 @@ public class UIGameManager : MonoBehaviour
     {
         isAction = action;
         surePanel.SetActive(true);
-        // Moves the panel to the first sibling, which makes Unity UI draw it behind its siblings.
-        surePanel.transform.SetAsFirstSibling();
+        // Moves the panel to the last sibling, which makes Unity UI draw it over its siblings.
+        surePanel.transform.SetAsLastSibling();
         cancelBtn.SetActive(false);
         adsText.text = str;
+        StopCoroutine("DelayShowCancel");
         if(isShowCancle)
         {
-            StartCoroutine(DelayShowCancel());
+            StartCoroutine("DelayShowCancel");
         }
     }
     //显示取消按钮

@@ -117,6 +117,7 @@ namespace UnityEngine
             }
         }
         public void SetAsFirstSibling() => SetSiblingIndex(0);
+        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
     }
 
     // anchoredPosition is the local position's x, y; rect is sizeDelta around the pivot.

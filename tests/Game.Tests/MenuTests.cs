@@ -140,6 +140,8 @@ public class MenuTests
         ui.ShowSurePanel("看视频领奖励？", () => ran++, true);
         Scene.Do("wait 1");
         Assert.True(On("MenuCanvas/SurePanel") && !On("MenuCanvas/SurePanel/Image/NoBtn"));
+        var menu = Scene.Find("MenuCanvas").transform;
+        Assert.Same(Scene.Find("MenuCanvas/SurePanel").transform, menu.GetChild(menu.childCount - 1));   // drawn over the other panels
         Assert.Equal("看视频领奖励？", Scene.Text("MenuCanvas/SurePanel/Image/Text"));
         Scene.Do("wait 1.1");
         Scene.Do("click MenuCanvas/SurePanel/Image/NoBtn");

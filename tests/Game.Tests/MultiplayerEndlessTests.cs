@@ -180,6 +180,23 @@ public class MultiplayerEndlessTests
     }
 
     [Fact]
+    public void AReleaseRightAfterTheEndlessCountdownBoostsFromTheRoadsTopSpeedAndBack()
+    {
+        Scene.Start();
+        Scene.Do("click Canvas/MainPanel/ChallengeBtn");
+        float top = Endless.mapRoot[0].m_roadData.speedmax;
+        Scene.Do("wait 1");
+        Scene.Do("press");
+        Scene.Do("wait 0.7");
+        Scene.Do("release");   // within half a second of the start
+        Scene.Do("wait 0.3");
+        Assert.Equal(top * 1.5f, Car.roadMaxSpeed, 3);
+        Scene.Do("wait 2.5");
+        Assert.Equal(top, Car.roadMaxSpeed, 3);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
     public void EndlessSegmentPicksARoadOfItsBandThatEndsGoingDown()
     {
         Scene.Start();

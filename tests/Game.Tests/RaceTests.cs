@@ -168,8 +168,24 @@ public class RaceTests
             map.StarGame();
             Assert.Equal(5, map.roadCornerList.Count);
             Assert.Equal(90, Car.finishAngle);
+            (road.block2, road.block3, road.block4, road.block5) = (0, 0, 0, 0);   // one straight, no turn
+            map.StarGame();
+            Assert.Single(map.roadCornerList);
         }
-        finally { road.block6 = 6; }
+        finally { (road.block2, road.block3, road.block4, road.block5, road.block6) = (6, 1, 6, 1, 6); }
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void Level5IsDrivenAtNightWithTheHeadlightsOn()
+    {
+        Scene.Start();
+        GameData.Instance.currentLevelID = 5;
+        Scene.Do("click Canvas/MainPanel/StartBtn");
+        Scene.Do("wait 1.2");
+        var weather = EndLessMapCreater.Instance.carChallenge;
+        Assert.Equal(Color.black, weather.dirLight.color);
+        Assert.True(weather.light1.gameObject.activeSelf && weather.light2.gameObject.activeSelf);
         Assert.Empty(EngineLoop.Exceptions);
     }
 

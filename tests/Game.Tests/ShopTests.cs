@@ -46,6 +46,19 @@ public class ShopTests
     }
 
     [Fact]
+    public void MoneyPanelReopenedWhileItClosesStaysOpen()
+    {
+        Scene.Start();
+        Scene.Do("call Canvas/MoneyPanel MoneyPanel.OnEnter");
+        Scene.Do("wait 0.5");
+        Scene.Do("call Canvas/MoneyPanel MoneyPanel.OnExit");
+        Scene.Do("call Canvas/MoneyPanel MoneyPanel.OnEnter");
+        Scene.Do("wait 0.5");
+        Assert.True(Scene.Find("Canvas/MoneyPanel").activeSelf);
+        Assert.Equal(Vector3.one, Scene.Find("Canvas/MoneyPanel").GetComponent<MoneyPanel>().panelRoot.localScale);
+    }
+
+    [Fact]
     public void MoneyPanelGrantsEachProductWhenPaid()
     {
         Scene.Start(channel: "huawei");

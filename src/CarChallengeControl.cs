@@ -125,10 +125,10 @@ public class CarChallengeControl : MonoBehaviour
     /// <summary>
     /// 开启光源
     /// </summary>
-    public void SetLightState(bool lightstate)
+    public void SetLightState(bool isOn)
     {
 
-        if (lightstate)
+        if (isOn)
         {
             dirLight.DOColor(Color.black, 1);
 
@@ -136,8 +136,8 @@ public class CarChallengeControl : MonoBehaviour
             // the scene is dark.
             cam.DOColor(Color.black, 1).OnComplete(() =>
             {
-                light1.gameObject.SetActive(lightstate);
-                light2.gameObject.SetActive(lightstate);
+                light1.gameObject.SetActive(isOn);
+                light2.gameObject.SetActive(isOn);
             });
 
         }
@@ -147,8 +147,8 @@ public class CarChallengeControl : MonoBehaviour
 
             cam.DOColor(camColor, 1).OnComplete(() =>
             {
-                light1.gameObject.SetActive(lightstate);
-                light2.gameObject.SetActive(lightstate);
+                light1.gameObject.SetActive(isOn);
+                light2.gameObject.SetActive(isOn);
             });
 
         }
@@ -157,18 +157,18 @@ public class CarChallengeControl : MonoBehaviour
     /// <summary>
     /// 开启光源，无过渡效果
     /// </summary>
-    /// <param name="lightstate"></param>
-    public void SetLight(bool lightstate)
+    /// <param name="isOn"></param>
+    public void SetLight(bool isOn)
     {
 
         // Only the off case is handled, so SetLight(true) does nothing; after the fade the camera
         // colour is re-read as the new off colour.
-        if (lightstate == false)
+        if (isOn == false)
         {
             dirLight.DOColor(Color.white, 1).OnComplete(() =>
             {
-                light1.gameObject.SetActive(lightstate);
-                light2.gameObject.SetActive(lightstate);
+                light1.gameObject.SetActive(isOn);
+                light2.gameObject.SetActive(isOn);
                 UpdateCamColor();
             });
 

@@ -214,16 +214,16 @@ public class CarController : MonoBehaviour
 
         if (needToDestoryTrailRenderers != null && needToDestoryTrailRenderers.Count > 0)
         {
-            foreach (GameObject tempGObj in needToDestoryTrailRenderers)
+            foreach (GameObject trailObj in needToDestoryTrailRenderers)
             {
-                Destroy(tempGObj);
+                Destroy(trailObj);
             }
             needToDestoryTrailRenderers.Clear();
         }
 
         gameModel = gamemodel;
         roadCornerList = GameController.Instance.mapCreater.roadCornerList;
-        int tempIndex = 0;
+        int passedIndex = 0;
         // Picks the last corner whose insidePoint.x is below the car's x. The corner list has to
         // be ordered along the track for this to find the current corner. If no corner qualifies,
         // index 0 is used. An empty list throws on line 214.
@@ -231,10 +231,10 @@ public class CarController : MonoBehaviour
         {
             if (transform.position.x > roadCornerList[i].insidePoint.x)
             {
-                tempIndex = i;
+                passedIndex = i;
             }
         }
-        roadCornerIndex = tempIndex;
+        roadCornerIndex = passedIndex;
         roadCorner = roadCornerList[roadCornerIndex];
 
         heartTrans.gameObject.SetActive(gamemodel == GameModel.Multiplayer);
@@ -322,15 +322,15 @@ public class CarController : MonoBehaviour
     /// </summary>
     public void ContinueGame()
     {
-        int tempIndex = 0;
+        int passedIndex = 0;
         for (int i = 0; i < roadCornerList.Count; i++)
         {
             if (transform.position.x > roadCornerList[i].insidePoint.x)
             {
-                tempIndex = i;
+                passedIndex = i;
             }
         }
-        roadCornerIndex = tempIndex;
+        roadCornerIndex = passedIndex;
         roadCorner = roadCornerList[roadCornerIndex];
 
         SetState(CarState.Invalid);
@@ -975,21 +975,21 @@ public class CarController : MonoBehaviour
 
 
 
-    private void SetState(CarState carstate)
+    private void SetState(CarState newState)
     {
         // Requests for Finish are ignored here. Finish sets carState directly, so nothing can move
         // the car out of Finish through this method.
-        if (carState == carstate || carstate == CarState.Finish) return;
+        if (carState == newState || newState == CarState.Finish) return;
         // Any turn tween still running from a drift is stopped before leaving the drift, so it
         // can't keep rotating the car.
         if (carState == CarState.DriftLeft || carState == CarState.DriftRight)
             StopCarTurn();
 
-        if (carstate == CarState.Move)
+        if (newState == CarState.Move)
             Debug.Log("----------------------------------------");
 
         lastState = carState;
-        carState = carstate;
+        carState = newState;
         
         ApplyState();
     }
@@ -1076,19 +1076,19 @@ public class CarController : MonoBehaviour
         Debug.Log("++++");
 
         // Snaps the yaw to 90 or 180, whichever axis the car faces more closely.
-        float tempAngle1 = Vector3.Dot(transform.forward, Vector3.right);
-        float tempAngle2 = Vector3.Dot(transform.forward, Vector3.back);
-        Vector3 tempAngle = transform.eulerAngles;
-        if (tempAngle1 < tempAngle2)
+        float dotRight = Vector3.Dot(transform.forward, Vector3.right);
+        float dotBack = Vector3.Dot(transform.forward, Vector3.back);
+        Vector3 euler = transform.eulerAngles;
+        if (dotRight < dotBack)
         {
-            tempAngle.y = 90;
+            euler.y = 90;
         }
         else
         {
-            tempAngle.y = 180;
+            euler.y = 180;
         }
-        Debug.Log(tempAngle1 + "-" + tempAngle2);
-        transform.eulerAngles = tempAngle;
+        Debug.Log(dotRight + "-" + dotBack);
+        transform.eulerAngles = euler;
     }
 
     /// <summary>
@@ -1198,13 +1198,13 @@ public class CarController : MonoBehaviour
     private void StartCarTurn(Vector3 fromDir, Vector3 targetDir)
     {
         StopCarTurn();
-        float targetAngle = transform.eulerAngles.y;
+        float angle = transform.eulerAngles.y;
         // An exact float compare. If the yaw already matches, no tween is started.
-        if (targetAngle ==targetDir.ForwardToAngle().y)
+        if (angle ==targetDir.ForwardToAngle().y)
             return;
 
         // OutBack with overshoot 1.7 makes the yaw pass the target slightly and then settle.
-        turnTweener = DOTween.To(() => targetAngle, v => targetAngle = v, targetDir.ForwardToAngle().y, turnTime)
+        turnTweener = DOTween.To(() => angle, v => angle = v, targetDir.ForwardToAngle().y, turnTime)
             .SetEase(Ease.OutBack,1.7f)
             .OnUpdate(() => 
             {
@@ -1212,10 +1212,10 @@ public class CarController : MonoBehaviour
                 // overridden.
                 if (carState != CarState.Finish)
                 {
-                    Vector3 tempAngle = transform.eulerAngles;
-                    tempAngle.y = targetAngle;
-                    tempAngle.z = 0;
-                    transform.eulerAngles = tempAngle;
+                    Vector3 euler = transform.eulerAngles;
+                    euler.y = angle;
+                    euler.z = 0;
+                    transform.eulerAngles = euler;
                 }
 
             });
@@ -1653,7 +1653,7 @@ public class CarController : MonoBehaviour
         });
     }
 
-    public void CarBoxGetBack(bool imedly)
+    public void CarBoxGetBack(bool immediately)
     {
 
         StopDriftTrail();

@@ -331,14 +331,14 @@ public class CarControllerAI : MonoBehaviour
     }
 
     /// <summary>
-    /// 车身回正，imedly 为真时立刻回正。
+    /// 车身回正，immediately 为真时立刻回正。
     /// </summary>
-    public void CarBoxGetBack(bool imedly)
+    public void CarBoxGetBack(bool immediately)
     {
         StopDriftTrail();
         carBox.DOKill();
         carFBXRoot.DOKill();
-        float time = imedly ? 0 : 0.5f;
+        float time = immediately ? 0 : 0.5f;
         carBox.DOLocalMove(Vector3.zero, time);
         carBox.DOLocalRotate(Vector3.zero, time, RotateMode.Fast);
         carFBXRoot.DOLocalRotate(startRotate, time * 2, RotateMode.Fast);

@@ -20,7 +20,7 @@ public class Lightning : MonoBehaviour
 
     const string timerName = "LightningTimer";
 
-    Tween t;
+    Tween flashTween;
 
     void OnEnable()
     {
@@ -34,8 +34,8 @@ public class Lightning : MonoBehaviour
         {
             // The light is looked up once by name. The lookup fails if no "Directional Light"
             // exists.
-            GameObject light = GameObject.Find("Directional Light");
-            sunLight = light.GetComponent<Light>();
+            GameObject lightObj = GameObject.Find("Directional Light");
+            sunLight = lightObj.GetComponent<Light>();
             // Intensity is saved once, before the first flash, so EndLightning can restore it.
             defaultValue = sunLight.intensity;
         }
@@ -54,7 +54,7 @@ public class Lightning : MonoBehaviour
             TimerManager.Destroy(timerName);
         }
 
-        t.Kill();
+        flashTween.Kill();
 
 
         if (sunLight != null)
@@ -65,10 +65,10 @@ public class Lightning : MonoBehaviour
 
     void SetLight()
     {
-        float xx = startValue;
+        float intensity = startValue;
         // The later SetEase(curve) replaces InCubic. The flash plays twice, and finishing
         // schedules the next one, so flashes repeat until disabled.
-        t = DOTween.To(() => { return xx; }, x => xx = x, endValue, singletime).SetEase(Ease.InCubic).OnUpdate(() => { sunLight.intensity = xx; }).SetEase(curve).SetLoops(2).OnComplete(() =>
+        flashTween = DOTween.To(() => { return intensity; }, x => intensity = x, endValue, singletime).SetEase(Ease.InCubic).OnUpdate(() => { sunLight.intensity = intensity; }).SetEase(curve).SetLoops(2).OnComplete(() =>
         {
             TimerManager.AddDelayTimer(timerName, UnityEngine.Random.Range(2, 6), StartLighning);
         });

@@ -126,12 +126,12 @@ public class MusicEff : MonoBehaviour
 
     public void ClearAll()
     {
-        foreach (var v in PointList)
+        foreach (var point in PointList)
         {
-            if (v != null)
+            if (point != null)
             {
-                v.transform.DOKill();
-                Destroy(v.gameObject);
+                point.transform.DOKill();
+                Destroy(point.gameObject);
             }
         }
         PointList.Clear();

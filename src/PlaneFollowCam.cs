@@ -4,7 +4,7 @@ public class PlaneFollowCam : MonoBehaviour
 {
     public Transform cam;
     
-    private Vector3 tempVector;
+    private Vector3 followPos;
 
     void Start()
     {
@@ -17,8 +17,8 @@ public class PlaneFollowCam : MonoBehaviour
     void FixedUpdate()
     {
         // Follows the camera horizontally while the height stays fixed at -3.
-        tempVector = cam.transform.position;
-        tempVector.y = -3f;
-        transform.position = tempVector;
+        followPos = cam.transform.position;
+        followPos.y = -3f;
+        transform.position = followPos;
     }
 }

@@ -75,14 +75,14 @@ public class BuildCreater : MonoBehaviour
 
     public void ClearAll()
     {
-        foreach (var v in PointList)
+        foreach (var tree in PointList)
         {
-            if (v != null)
+            if (tree != null)
             {
                 // Tweens are killed before destroying, so none keep targeting a destroyed
                 // transform.
-                v.transform.DOKill();
-                Destroy(v.gameObject);
+                tree.transform.DOKill();
+                Destroy(tree.gameObject);
             }
         }
         PointList.Clear();

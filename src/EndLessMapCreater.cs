@@ -61,7 +61,7 @@ public class EndLessMapCreater : MonoBehaviour
         mapRoot.Add(unit);
     }
 
-    public void PassRemoveTrigger(EndLessMapUnit _needremove)
+    public void PassRemoveTrigger(EndLessMapUnit passedUnit)
     {
         // Removal lags one trigger: the segment passed last time is destroyed and the current one
         // is kept. After the first call, each call removes one segment and adds one.
@@ -70,7 +70,7 @@ public class EndLessMapCreater : MonoBehaviour
             needremove.DestroyRoads();
             mapRoot.Remove(needremove);
         }
-        needremove = _needremove;
+        needremove = passedUnit;
         CreatNext();
 
         // The speed cap comes from the oldest remaining segment.

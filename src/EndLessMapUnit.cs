@@ -28,7 +28,7 @@ public class EndLessMapUnit : MonoBehaviour
 
     bool hasDes;
 
-    public void Init(int _MapIndex, Vector3 _mapStartPos)
+    public void Init(int mapIndex, Vector3 startPos)
     {
         objsDic = new Dictionary<string, GameObject>();
         foreach (var obj in EndLessMapCreater.Instance.objs)
@@ -36,15 +36,15 @@ public class EndLessMapUnit : MonoBehaviour
             objsDic.Add(obj.name, obj);
         }
         // Levels past 148 reuse level 148's candidate roads.
-        if (_MapIndex > 148)
+        if (mapIndex > 148)
         {
-            _MapIndex = 148;
+            mapIndex = 148;
         }
-        MapIndex = _MapIndex;
-        mapStartPos = _mapStartPos;
+        MapIndex = mapIndex;
+        mapStartPos = startPos;
         //根据随机逻辑算出当前关应该生成的RoadID
         CreateRoad(GetRoadByIndex());
-        if (_MapIndex == 0)
+        if (mapIndex == 0)
         {
             // Only the first level sets the player start: 12 along x, 0.5 up, and back along z by
             // half the first piece's z-scale times 12. For example, a z-scale of 2 gives -12.
@@ -61,46 +61,46 @@ public class EndLessMapUnit : MonoBehaviour
     public int GetRoadByIndex()
     {
         //根据条件筛选
-        List<int> _RoadIDlist = new List<int>();
+        List<int> roadIds = new List<int>();
         // Level n scans table ids n*20+1 through n*20+20. For example, MapIndex 2 checks ids 41 to
         // 60.
         for (int i = (MapIndex * 20); i < ((MapIndex + 1) * 20); i++)
         {
-            roadData tr = Table<roadData>.Find(i + 1);
-            List<gridgroupData> m_gridGroup = new List<gridgroupData>();
+            roadData road = Table<roadData>.Find(i + 1);
+            List<gridgroupData> gridGroups = new List<gridgroupData>();
             for (int j = 1; j <= 30; j++)
             {
                 // The Block1 to Block30 columns are read by reflection. A value that is not an int
                 // counts as 0 and is skipped as an empty slot.
-                int gID = (tr.GetType().GetProperty("Block" + j).GetValue(tr, null)) as int? ?? 0;
-                if (gID != 0)
+                int groupId = (road.GetType().GetProperty("Block" + j).GetValue(road, null)) as int? ?? 0;
+                if (groupId != 0)
                 {
-                    gridgroupData grg = Table<gridgroupData>.Find(gID);
-                    if (grg != null)
+                    gridgroupData group = Table<gridgroupData>.Find(groupId);
+                    if (group != null)
                     {
-                        m_gridGroup.Add(grg);
+                        gridGroups.Add(group);
                     }
                 }
             }
-            if (m_gridGroup.Count == 0)
+            if (gridGroups.Count == 0)
             {
                 continue;
             }
             // Only the last grid of the last group decides: a road qualifies only if it ends with
             // dir 1.
-            m_gridGroup[m_gridGroup.Count - 1].InitGrids();
-            if (m_gridGroup[m_gridGroup.Count - 1].m_grids.Count ==0)
+            gridGroups[gridGroups.Count - 1].InitGrids();
+            if (gridGroups[gridGroups.Count - 1].m_grids.Count ==0)
             {
                 continue;
             }
-            if (m_gridGroup[m_gridGroup.Count - 1].m_grids[m_gridGroup[m_gridGroup.Count - 1].m_grids.Count - 1].dir == 1)
+            if (gridGroups[gridGroups.Count - 1].m_grids[gridGroups[gridGroups.Count - 1].m_grids.Count - 1].dir == 1)
             {
-                _RoadIDlist.Add(i + 1);
+                roadIds.Add(i + 1);
             }
         }
-        if (_RoadIDlist.Count > 0)
+        if (roadIds.Count > 0)
         {
-            return _RoadIDlist[Random.Range(0, _RoadIDlist.Count)];
+            return roadIds[Random.Range(0, roadIds.Count)];
         }
         else
         {
@@ -150,14 +150,14 @@ public class EndLessMapUnit : MonoBehaviour
         //模块表
         for (int i = 1; i <= 30; i++)
         {
-            int gID = (m_roadData.GetType().GetProperty("Block" + i).GetValue(m_roadData, null)) as int? ?? 0;
-            if (gID != 0)
+            int groupId = (m_roadData.GetType().GetProperty("Block" + i).GetValue(m_roadData, null)) as int? ?? 0;
+            if (groupId != 0)
             {
-                gridgroupData grg = Table<gridgroupData>.Find(gID);
-                if (grg != null)
+                gridgroupData group = Table<gridgroupData>.Find(groupId);
+                if (group != null)
                 {
-                    grg.InitGrids();
-                    m_gridGroup.Add(grg);
+                    group.InitGrids();
+                    m_gridGroup.Add(group);
                 }
             }
         }
@@ -200,13 +200,13 @@ public class EndLessMapUnit : MonoBehaviour
         // offsets add into x and z, so the next group starts where this one ended.
         float x = mapStartPos.x;
         float z = mapStartPos.z;
-        float _length = 0;
-        int _dir = -1;
+        float lastWidth = 0;
+        int lastDir = -1;
         safePoints.Clear();
 
-        foreach (var t in m_gridGroup)
+        foreach (var group in m_gridGroup)
         {
-            GameObject par = new GameObject(t.UID.ToString());
+            GameObject par = new GameObject(group.UID.ToString());
             par.transform.SetParent(transform, false);
             par.transform.localPosition = new Vector3(x, 0, z);
 
@@ -216,33 +216,33 @@ public class EndLessMapUnit : MonoBehaviour
             int sub_z = 0;
 
             bool canCreateCoins = true;
-            int _Dir = -1;
+            int firstDir = -1;
 
-            foreach (var r in t.m_grids)
+            foreach (var grid in group.m_grids)
             {
                 // For these resource ids, a change of direction inserts a width-by-width "lu01"
-                // square and shifts by the width. Because _dir starts at -1, the first such piece
+                // square and shifts by the width. Because lastDir starts at -1, the first such piece
                 // always gets one.
-                if (r.resId == 11 || r.resId == 4 || r.resId == 12 || r.resId == 5 || r.resId == 9
-                    || r.resId == 2 || r.resId == 14 || r.resId == 7 || r.resId == 6 || r.resId == 13)
+                if (grid.resId == 11 || grid.resId == 4 || grid.resId == 12 || grid.resId == 5 || grid.resId == 9
+                    || grid.resId == 2 || grid.resId == 14 || grid.resId == 7 || grid.resId == 6 || grid.resId == 13)
                 {
-                    if (_dir != r.dir)
+                    if (lastDir != grid.dir)
                     {
-                        Debug.Log("NeedAdd:" + r.id);
+                        Debug.Log("NeedAdd:" + grid.id);
                         GameObject add = Instantiate(objsDic["lu01"]);
                         add.transform.SetParent(par.transform, false);
                         add.transform.localPosition = new Vector3(sub_x, 0, sub_z);
 
-                        if (r.dir == 0)
+                        if (grid.dir == 0)
                         {
-                            sub_x += r.width;
+                            sub_x += grid.width;
                             // lu01 is scaled as a 12-unit tile, so a width of 24 gives scale 2.
-                            add.transform.localScale = new Vector3(r.width / 12f, 1, r.width / 12f);
+                            add.transform.localScale = new Vector3(grid.width / 12f, 1, grid.width / 12f);
                         }
                         else
                         {
-                            sub_z -= r.width;
-                            add.transform.localScale = new Vector3(r.width / 12f, 1, r.width / 12f);
+                            sub_z -= grid.width;
+                            add.transform.localScale = new Vector3(grid.width / 12f, 1, grid.width / 12f);
                         }
                         add.SetActive(true);
                         roadObjs.Add(add);
@@ -250,9 +250,9 @@ public class EndLessMapUnit : MonoBehaviour
                 }
 
                 GameObject go;
-                if (objsDic.ContainsKey(r.m_gridresData.name))
+                if (objsDic.ContainsKey(grid.m_gridresData.name))
                 {
-                    go = Instantiate(objsDic[r.m_gridresData.name]);
+                    go = Instantiate(objsDic[grid.m_gridresData.name]);
                 }
                 else
                 {
@@ -261,54 +261,54 @@ public class EndLessMapUnit : MonoBehaviour
                     go = new GameObject();
                 }
 
-                go.name = r.UID.ToString();
+                go.name = grid.UID.ToString();
                 go.transform.SetParent(par.transform, false);
                 go.transform.localPosition = new Vector3(sub_x, 0, sub_z);
 
                 // This stays true only if every piece in the group is resId 1 or 8.
-                canCreateCoins &= (r.resId == 1) || (r.resId == 8);
-                if (_Dir == -1)
+                canCreateCoins &= (grid.resId == 1) || (grid.resId == 8);
+                if (firstDir == -1)
                 {
-                    _Dir = r.dir;
+                    firstDir = grid.dir;
                 }
-                if (r.dir == 0)
+                if (grid.dir == 0)
                 {
-                    sub_x += r.length;
+                    sub_x += grid.length;
                     // Scale is the table size divided by the resource size. For example, length 60
                     // over a resource length of 20 gives 3.
-                    go.transform.localScale = new Vector3((float)r.length / (float)r.m_gridresData.length, 1, (float)r.width / (float)r.m_gridresData.width);
+                    go.transform.localScale = new Vector3((float)grid.length / grid.m_gridresData.length, 1, (float)grid.width / grid.m_gridresData.width);
                 }
                 else
                 {
-                    sub_z -= r.length;
-                    go.transform.localScale = new Vector3((float)r.width / (float)r.m_gridresData.width, 1, (float)r.length / (float)r.m_gridresData.length);
+                    sub_z -= grid.length;
+                    go.transform.localScale = new Vector3((float)grid.width / grid.m_gridresData.width, 1, (float)grid.length / grid.m_gridresData.length);
                 }
 
-                // _length keeps the last piece's width. The coin offset and the end point size use
+                // lastWidth keeps the last piece's width. The coin offset and the end point size use
                 // it.
-                _length = r.width;
-                _dir = r.dir;
+                lastWidth = grid.width;
+                lastDir = grid.dir;
                 go.SetActive(true);
                 roadObjs.Add(go);
-                if (r.resId == 1 || r.resId == 8)
+                if (grid.resId == 1 || grid.resId == 8)
                 {
                     // A coin group has a 30% chance here. It also needs x offset over 30, dir 0, a
                     // world x over 20 at the spot, and no coin group placed yet. There is never
                     // more than one per unit.
-                    if (sub_x > 30 && r.dir == 0 && UnityEngine.Random.Range(0, 10) < 3
-                        && needDescoins == null && ((go.transform.position + new Vector3(_length / 2f, 0f, -_length / 2f)).x > 20))
+                    if (sub_x > 30 && grid.dir == 0 && UnityEngine.Random.Range(0, 10) < 3
+                        && needDescoins == null && ((go.transform.position + new Vector3(lastWidth / 2f, 0f, -lastWidth / 2f)).x > 20))
                     {
                         needDescoins = Instantiate(EndLessMapCreater.Instance.coins[Random.Range(0, EndLessMapCreater.Instance.coins.Count)]);
-                        needDescoins.transform.position = go.transform.position + new Vector3(_length / 2f, 0f, -_length / 2f);
+                        needDescoins.transform.position = go.transform.position + new Vector3(lastWidth / 2f, 0f, -lastWidth / 2f);
                     }
                 }
             }
             // Same rules, tried once per group at the group origin, after its pieces are laid.
-            if (canCreateCoins && _Dir == 0 && sub_x > 30 && ((par.transform.position + new Vector3(_length / 2f, 0f, -_length / 2f)).x > 20)
+            if (canCreateCoins && firstDir == 0 && sub_x > 30 && ((par.transform.position + new Vector3(lastWidth / 2f, 0f, -lastWidth / 2f)).x > 20)
                 && UnityEngine.Random.Range(0, 10) < 3 && needDescoins == null)
             {
                 needDescoins = Instantiate(EndLessMapCreater.Instance.coins[Random.Range(0, EndLessMapCreater.Instance.coins.Count)]);
-                needDescoins.transform.position = par.transform.position + new Vector3(_length / 2f, 0f, -_length / 2f);
+                needDescoins.transform.position = par.transform.position + new Vector3(lastWidth / 2f, 0f, -lastWidth / 2f);
             }
             x += sub_x;
             z += sub_z;
@@ -328,17 +328,17 @@ public class EndLessMapUnit : MonoBehaviour
 
         // The end point sits 0.75 of the last width to the side and is scaled to 2.5 widths. A
         // width of 12 gives offset 9 and scale 2.5.
-        float ___length = _length * 0.75f;
-        _length = _length * 2.5f;
-        if (_dir == 0)
+        float endOffset = lastWidth * 0.75f;
+        lastWidth = lastWidth * 2.5f;
+        if (lastDir == 0)
         {
-            stepEndPoint.transform.localScale = new Vector3(_length / 12f, 1, _length / 12);
-            stepEndPoint.transform.localPosition = new Vector3(0, 0, ___length);
+            stepEndPoint.transform.localScale = new Vector3(lastWidth / 12f, 1, lastWidth / 12);
+            stepEndPoint.transform.localPosition = new Vector3(0, 0, endOffset);
         }
         else
         {
-            stepEndPoint.transform.localPosition = new Vector3(-___length, 0, 0);
-            stepEndPoint.transform.localScale = new Vector3(_length / 12f, 1, _length / 12);
+            stepEndPoint.transform.localPosition = new Vector3(-endOffset, 0, 0);
+            stepEndPoint.transform.localScale = new Vector3(lastWidth / 12f, 1, lastWidth / 12);
         }
         stepEndPoint.SetActive(true);
         roadObjs.Add(stepEndPoint);
@@ -351,14 +351,14 @@ public class EndLessMapUnit : MonoBehaviour
     void CombineMesh()
     {
 
-        MeshFilter _filter = GetComponent<MeshFilter>();
+        MeshFilter selfFilter = GetComponent<MeshFilter>();
 
 
         // Reading .mesh creates an instance, so the old one is destroyed before rebuilding.
-        if (_filter.mesh != null)
+        if (selfFilter.mesh != null)
         {
-            Destroy(_filter.mesh);
-            _filter.mesh = null;
+            Destroy(selfFilter.mesh);
+            selfFilter.mesh = null;
         }
 
         MeshFilter[] filters = GetComponentsInChildren<MeshFilter>();
@@ -399,19 +399,19 @@ public class EndLessMapUnit : MonoBehaviour
             DestroyImmediate(newfilter.mesh);
         }
 
-        Mesh m = new Mesh();
-        m.name = "Combined";
-        newfilter.mesh = m;
+        Mesh mesh = new Mesh();
+        mesh.name = "Combined";
+        newfilter.mesh = mesh;
         // mergeSubMeshes is true, so the result has one submesh drawn with this object's single
         // material.
-        m.CombineMeshes(combines, true);
+        mesh.CombineMeshes(combines, true);
         GetComponent<MeshRenderer>().enabled = true;
 
-        MeshCollider _collider = GetComponent<MeshCollider>();
-        if (_collider != null)
+        MeshCollider meshCollider = GetComponent<MeshCollider>();
+        if (meshCollider != null)
         {
             // The collider follows the combined geometry.
-            _collider.sharedMesh = m;
+            meshCollider.sharedMesh = mesh;
         }
     }
 

@@ -62,7 +62,7 @@ public class MapCreater : MonoBehaviour
 
     public GameObject aiCarPrefab;
     List<CarControllerAI> aiCarList = new List<CarControllerAI>();
-    private List<char> selectMultiDifDic;
+    private List<char> selectedAILevels;
     private List<Vector3> carpoints;
 
     #endregion
@@ -134,13 +134,13 @@ public class MapCreater : MonoBehaviour
         // check, ties go to the later index, and the player is last.
         if(isCrown != false && multiCars.Count > 0)
         {
-            float tempDis = float.MaxValue;
+            float minDis = float.MaxValue;
             for(int i = 0; i < multiCars.Count; i++)
             {
                 multiTempDis = multiCars[i].position - finishPos;
-                if((Mathf.Abs(multiTempDis.x) + Mathf.Abs(multiTempDis.z)) <= tempDis)
+                if((Mathf.Abs(multiTempDis.x) + Mathf.Abs(multiTempDis.z)) <= minDis)
                 {
-                    tempDis = (Mathf.Abs(multiTempDis.x) + Mathf.Abs(multiTempDis.z));
+                    minDis = (Mathf.Abs(multiTempDis.x) + Mathf.Abs(multiTempDis.z));
                     crownParentIndex = i;
                 }
             }
@@ -206,14 +206,14 @@ public class MapCreater : MonoBehaviour
             // Reads properties Block1 to Block30 of roadData by reflection. Each must exist and
             // hold an int. A value of 0 marks an empty slot, and ids not found in the table are
             // skipped.
-            int newGridGroup = (int)m_roadData.GetType().GetProperty("Block" + i).GetValue(m_roadData, null);
-            if (newGridGroup != 0)
+            int groupId = (int)m_roadData.GetType().GetProperty("Block" + i).GetValue(m_roadData, null);
+            if (groupId != 0)
             {
-                gridgroupData newgroup = Table<gridgroupData>.Find(newGridGroup);
-                if (newgroup != null)
+                gridgroupData group = Table<gridgroupData>.Find(groupId);
+                if (group != null)
                 {
-                    newgroup.InitGrids();
-                    m_gridGroup.Add(newgroup);
+                    group.InitGrids();
+                    m_gridGroup.Add(group);
                 }
             }
         }
@@ -249,12 +249,12 @@ public class MapCreater : MonoBehaviour
         car.continueTimes = 2;
 
         //决定角度
-        Vector3 p1 = (roadObjs[roadObjs.Count - 1].transform.position + new Vector3(0, 0, -(roadObjs[roadObjs.Count - 1].transform.localScale.z) * 12 * 0.5f));
-        Vector3 p2 = (roadObjs[roadObjs.Count - 2].transform.position + new Vector3(0, 0, -(roadObjs[roadObjs.Count - 2].transform.localScale.z) * 12 * 0.5f));
+        Vector3 lastPieceEnd = (roadObjs[roadObjs.Count - 1].transform.position + new Vector3(0, 0, -(roadObjs[roadObjs.Count - 1].transform.localScale.z) * 12 * 0.5f));
+        Vector3 prevPieceEnd = (roadObjs[roadObjs.Count - 2].transform.position + new Vector3(0, 0, -(roadObjs[roadObjs.Count - 2].transform.localScale.z) * 12 * 0.5f));
 
-        Vector3 p3 = p1 - p2;
-        finishPos = p1;
-        if (Mathf.Abs(p3.x) > Mathf.Abs(p3.z))  //横着的
+        Vector3 lastStep = lastPieceEnd - prevPieceEnd;
+        finishPos = lastPieceEnd;
+        if (Mathf.Abs(lastStep.x) > Mathf.Abs(lastStep.z))  //横着的
         {
             car.finishAngle = 90;
         }
@@ -300,12 +300,12 @@ public class MapCreater : MonoBehaviour
         car.continueTimes = 2;
         UtilTools.SetLayer(car.gameObject, 0);
         //决定角度
-        Vector3 p1 = (roadObjs[roadObjs.Count - 1].transform.position + new Vector3(0, 0, -(roadObjs[roadObjs.Count - 1].transform.localScale.z) * 12 * 0.5f));
-        Vector3 p2 = (roadObjs[roadObjs.Count - 2].transform.position + new Vector3(0, 0, -(roadObjs[roadObjs.Count - 2].transform.localScale.z) * 12 * 0.5f));
-        Vector3 p3 = p1 - p2;
-        finishPos = p1;
+        Vector3 lastPieceEnd = (roadObjs[roadObjs.Count - 1].transform.position + new Vector3(0, 0, -(roadObjs[roadObjs.Count - 1].transform.localScale.z) * 12 * 0.5f));
+        Vector3 prevPieceEnd = (roadObjs[roadObjs.Count - 2].transform.position + new Vector3(0, 0, -(roadObjs[roadObjs.Count - 2].transform.localScale.z) * 12 * 0.5f));
+        Vector3 lastStep = lastPieceEnd - prevPieceEnd;
+        finishPos = lastPieceEnd;
 
-        if (Mathf.Abs(p3.x) > Mathf.Abs(p3.z))  //横着的
+        if (Mathf.Abs(lastStep.x) > Mathf.Abs(lastStep.z))  //横着的
         {
             car.finishAngle = 90;
         }
@@ -360,12 +360,12 @@ public class MapCreater : MonoBehaviour
 
         // The current multLevelDifficulty must be a key in multiLevelDifficultyDic (1 to 5) or the
         // lookup throws. Each list has 10 grades, enough for the 10-car maximum.
-        selectMultiDifDic = MyExtension.GetRandomList<char>(multiLevelDifficultyDic[GameData.Instance.multLevelDifficulty], number);
+        selectedAILevels = MyExtension.GetRandomList<char>(multiLevelDifficultyDic[GameData.Instance.multLevelDifficulty], number);
         GameController.Instance.aiNames = NameCreater.GetName(number, number / 2);
 
         for (int i = 0; i < number; i++)
         {
-            CarControllerAI car = GameObject.Instantiate(aiCarPrefab).GetComponent<CarControllerAI>();
+            CarControllerAI aiCar = GameObject.Instantiate(aiCarPrefab).GetComponent<CarControllerAI>();
 
             int min = GameData.Instance.maxCarLevel - 5;
             int max = GameData.Instance.maxCarLevel + 6;
@@ -376,37 +376,37 @@ public class MapCreater : MonoBehaviour
             // to 15.
             CarItem carItem = SlotManager.Instance.GetCarItemById(UnityEngine.Random.Range(min, max));
             var gameCar = GameObject.Instantiate(LoadCarItem(carItem));
-            car.carItem = carItem;
-            car.mapCreater = this;
-            car.aiName = GameController.Instance.aiNames[i];
-            gameCar.transform.SetParent(car.transform, false);
-            UtilTools.SetLayer(car.gameObject, 0);
+            aiCar.carItem = carItem;
+            aiCar.mapCreater = this;
+            aiCar.aiName = GameController.Instance.aiNames[i];
+            gameCar.transform.SetParent(aiCar.transform, false);
+            UtilTools.SetLayer(aiCar.gameObject, 0);
             gameCar.transform.localPosition = Vector3.zero;
-            aiCarList.Add(car);
+            aiCarList.Add(aiCar);
 
-            multiCars.Add(car.transform);
+            multiCars.Add(aiCar.transform);
 
-            car.ChangePeople();
+            aiCar.ChangePeople();
             //取出Box和FBXRoot
-            car.carBox = gameCar.GetComponentInChildren<BoxCollider>().transform.GetComponentInChildren<MeshRenderer>().transform;
-            car.carFBXRoot = gameCar.transform;
+            aiCar.carBox = gameCar.GetComponentInChildren<BoxCollider>().transform.GetComponentInChildren<MeshRenderer>().transform;
+            aiCar.carFBXRoot = gameCar.transform;
             //因为gameCar会被重新赋值，所以要重新创建漂移板子
-            GameObject DriftTrailRoot = new GameObject("DriftTrailRoot");
-            DriftTrailRoot.transform.SetParent(car.carFBXRoot, false);
-            car.DriftTrailRoot = DriftTrailRoot;
+            GameObject driftTrailRoot = new GameObject("DriftTrailRoot");
+            driftTrailRoot.transform.SetParent(aiCar.carFBXRoot, false);
+            aiCar.DriftTrailRoot = driftTrailRoot;
 
             // The timer name includes i so every AI car gets its own 0.1 s delayed capture of its
             // start rotation.
             TimerManager.AddDelayTimer("SetStartRotate" + i, 0.1F, (args) =>
               {
-                  car.startRotate = gameCar.transform.localEulerAngles;
+                  aiCar.startRotate = gameCar.transform.localEulerAngles;
               });
             //井字转弯的关卡（8关之前）不用岔开安排AI位置
             if (GameData.Instance.currentLevelID < 8)
             {
                 // Mathf.Pow(-1, i) alternates 1 and -1, so AI cars sit 7 units apart along x and 3
                 // units either side of the start z.
-                car.transform.position =  new Vector3(
+                aiCar.transform.position =  new Vector3(
                 startPos.x + 7 * (i + 1),
                 startPos.y,
                 startPos.z - Mathf.Pow(-1, i) * 3
@@ -422,26 +422,26 @@ public class MapCreater : MonoBehaviour
           startPos.z - ((numberRight / 2 - 1) * 2 + 1)));
             }
 
-            car.originPos = car.transform.position;
+            aiCar.originPos = aiCar.transform.position;
 
             // Levels 1 to 5 always use the easiest AI grade, D.
             if (GameData.Instance.currentLevelID <= 5)
             {
-                car.AILevel = 'D';     //简单
+                aiCar.AILevel = 'D';     //简单
             }
             else
             {
-                car.AILevel = selectMultiDifDic[i];
+                aiCar.AILevel = selectedAILevels[i];
             }
 
 
-            car.finishAngle = this.car.finishAngle;
-            car.GameReady();
+            aiCar.finishAngle = this.car.finishAngle;
+            aiCar.GameReady();
 
 
 
 
-            (UIManager.Instance.GetPanel(PanelType.GamePanel) as GamePanel).AddNPC(car.gameObject.transform, car.carItem);
+            (UIManager.Instance.GetPanel(PanelType.GamePanel) as GamePanel).AddNPC(aiCar.gameObject.transform, aiCar.carItem);
         }
 
         // The player goes last, so multiCars has number + 1 entries. carpoints also has number + 1
@@ -542,20 +542,20 @@ public class MapCreater : MonoBehaviour
     public void ContinueGame()
     {
         car = carRoot.GetComponent<CarController>();
-        float tempDis = float.MaxValue;
+        float minSqrDis = float.MaxValue;
         int carStop = 0;
-        float temp;
+        float sqrDis;
         for (int i = 0; i < safePoints.Count; i++)
         {
             // Searches for the nearest safe point whose x is not ahead of the last leave position
             // and whose z is above it. The track advances in +x and -z, so this keeps points
             // behind the car. If none qualifies, carStop stays 0 and the car goes back to its
             // origin. safePoints must hold at least one entry, or the indexing below throws.
-            temp = Vector3.SqrMagnitude(safePoints[i] - car.lastLeavePos);
-            if (temp < tempDis)
+            sqrDis = Vector3.SqrMagnitude(safePoints[i] - car.lastLeavePos);
+            if (sqrDis < minSqrDis)
             {
                 if (safePoints[i].x > car.lastLeavePos.x || safePoints[i].z <= car.lastLeavePos.z) { continue; }
-                tempDis = temp;
+                minSqrDis = sqrDis;
                 carStop = i;
             }
         }
@@ -588,18 +588,18 @@ public class MapCreater : MonoBehaviour
     public void MultiContinueGame()
     {
         car = carRoot.GetComponent<CarController>();
-        float tempDis = float.MaxValue;
+        float minSqrDis = float.MaxValue;
         int carStop = 0;
-        float temp;
+        float sqrDis;
         for (int i = 0; i < safePoints.Count; i++)
         {
             // Same backward-nearest search as ContinueGame. An index of 0 sends the car to its
             // originPos instead of the first safe point.
-            temp = Vector3.SqrMagnitude(safePoints[i] - car.lastLeavePos);
-            if (temp < tempDis)
+            sqrDis = Vector3.SqrMagnitude(safePoints[i] - car.lastLeavePos);
+            if (sqrDis < minSqrDis)
             {
                 if (safePoints[i].x > car.lastLeavePos.x || safePoints[i].z <= car.lastLeavePos.z) { continue; }
-                tempDis = temp;
+                minSqrDis = sqrDis;
                 carStop = i;
             }
         }
@@ -691,18 +691,18 @@ public class MapCreater : MonoBehaviour
     //AI汽车继续游戏
     public void MultiAIContinue(CarControllerAI aiCar)
     {
-        float tempDis = float.MaxValue;
+        float minSqrDis = float.MaxValue;
         int carStop = 0;
-        float temp;
+        float sqrDis;
         for (int i = 0; i < safePoints.Count; i++)
         {
             // Same backward-nearest safe point search, measured from the AI car's own last leave
             // position.
-            temp = Vector3.SqrMagnitude(safePoints[i] - aiCar.lastLeavePos);
-            if (temp < tempDis)
+            sqrDis = Vector3.SqrMagnitude(safePoints[i] - aiCar.lastLeavePos);
+            if (sqrDis < minSqrDis)
             {
                 if (safePoints[i].x > aiCar.lastLeavePos.x || safePoints[i].z <= aiCar.lastLeavePos.z) { continue; }
-                tempDis = temp;
+                minSqrDis = sqrDis;
                 carStop = i;
             }
         }
@@ -1190,17 +1190,17 @@ public class MapCreater : MonoBehaviour
 
         // The offset uses the last width before scaling: a width of 10 gives an offset of 7.5 and
         // an end block 25 units wide, scale 25/12.
-        float temp = lastWidth * 0.75f;
+        float endOffset = lastWidth * 0.75f;
         lastWidth *= 2.5f;
         if (lastDir == 0)   //x
         {
             endobj.transform.localScale = new Vector3(lastWidth / 12, 1, lastWidth / 12);
-            endobj.transform.localPosition = new Vector3(0, 0, temp);
+            endobj.transform.localPosition = new Vector3(0, 0, endOffset);
 
         }
         else
         {
-            endobj.transform.localPosition = new Vector3(-temp, 0, 0);
+            endobj.transform.localPosition = new Vector3(-endOffset, 0, 0);
             endobj.transform.localScale = new Vector3(lastWidth / 12, 1, lastWidth / 12);
         }
 
@@ -1299,10 +1299,9 @@ public class MapCreater : MonoBehaviour
         MeshFilter[] meshFilters = GetComponentsInChildren<MeshFilter>();
         CombineInstance[] combine = new CombineInstance[meshFilters.Length];
         Material[] submeshs = new Material[meshFilters.Length];
-        // This holds worldToLocal despite its name. Multiplying it by each child's localToWorld
-        // gives that child's transform in this object's space, which is the space the combined
-        // mesh is drawn in.
-        Matrix4x4 localToWorldMatrix = transform.worldToLocalMatrix;
+        // Multiplying it by each child's localToWorld gives that child's transform in this
+        // object's space, which is the space the combined mesh is drawn in.
+        Matrix4x4 worldToLocal = transform.worldToLocalMatrix;
 
         for (int i = 0; i < meshFilters.Length; i++)
         {
@@ -1315,7 +1314,7 @@ public class MapCreater : MonoBehaviour
             if (renderer == null
                 || meshFilters[i].GetComponent<BoxCollider>() != null) continue;
             combine[i].mesh = meshFilter.sharedMesh;
-            combine[i].transform = localToWorldMatrix * meshFilter.transform.localToWorldMatrix;
+            combine[i].transform = worldToLocal * meshFilter.transform.localToWorldMatrix;
             // The child renderer is hidden because the combined mesh now draws it.
             renderer.enabled = false;
             submeshs[i] = renderer.sharedMaterial;

@@ -276,11 +276,11 @@ public class GamePanel : BasePanel
         }
     }
 
-    private string NumToString(float roadlength)
+    private string NumToString(float distance)
     {
         // Side effect: every distance shown is also kept in roadLength.
-        roadLength = roadlength;
-        return MyExtension.DistanceToString(roadlength);
+        roadLength = distance;
+        return MyExtension.DistanceToString(distance);
     }
 
     /// <summary>
@@ -340,15 +340,15 @@ public class GamePanel : BasePanel
             isGameStart = true;
             // totalGrogress is set in the same frame as isGameStart, before any Update can divide
             // by it.
-            Vector3 tempVec = finishPos - startPos;
-            totalGrogress = Mathf.Abs(tempVec.x) + Mathf.Abs(tempVec.z);
+            Vector3 startToFinish = finishPos - startPos;
+            totalGrogress = Mathf.Abs(startToFinish.x) + Mathf.Abs(startToFinish.z);
         }
         else if (gameModel == GameModel.Multiplayer)
         {
             GameController.Instance.mapCreater.MultiSureStart();
             isGameStart = true;
-            Vector3 tempVec = finishPos - startPos;
-            totalGrogress = Mathf.Abs(tempVec.x) + Mathf.Abs(tempVec.z);
+            Vector3 startToFinish = finishPos - startPos;
+            totalGrogress = Mathf.Abs(startToFinish.x) + Mathf.Abs(startToFinish.z);
         }
         else
         {
@@ -592,11 +592,11 @@ public class GamePanel : BasePanel
     /// <summary>
     /// 多人游戏添加NPC
     /// </summary>
-    /// <param name="carTrans"></param>
-    public void AddNPC(Transform carTrans, CarItem carItem)
+    /// <param name="npcTrans"></param>
+    public void AddNPC(Transform npcTrans, CarItem carItem)
     {
         // One arrow per car, taking the templates in turn; SyncPos places it and shows it.
-        tips.Add(carTrans, Instantiate(ArrayArrow[tips.Count % ArrayArrow.Length], transform));
+        tips.Add(npcTrans, Instantiate(ArrayArrow[tips.Count % ArrayArrow.Length], transform));
     }
 
 
@@ -635,41 +635,41 @@ public class GamePanel : BasePanel
         targetPos = Vector3.zero;
         // A point past an edge is pulled back along the line from the centre until it lies on that
         // edge. Canvas 1000×600 and point (1000,100): x = 500 and y = 500/1000·100 = 50.
-        if (Mathf.Abs(tempPos.x) > ((float)canvasRect.rect.width / 2))
+        if (Mathf.Abs(tempPos.x) > (canvasRect.rect.width / 2))
         {
-            if (Mathf.Abs(tempPos.y) > ((float)canvasRect.rect.height / 2))
+            if (Mathf.Abs(tempPos.y) > (canvasRect.rect.height / 2))
             {
                 if (tempPos.y > 0)
                 {
                     // Past a corner, each axis takes the smaller-magnitude value of the two edge
                     // intersections, so the arrow sits on whichever edge the line meets first. The
                     // height minus 4 keeps it 2 units inside the top or bottom.
-                    targetPos.y = Mathf.Min(((float)canvasRect.rect.height - 4) / 2 * (tempPos.y / Mathf.Abs(tempPos.y)), (float)canvasRect.rect.width / 2 / Mathf.Abs(tempPos.x) * tempPos.y);
+                    targetPos.y = Mathf.Min((canvasRect.rect.height - 4) / 2 * (tempPos.y / Mathf.Abs(tempPos.y)), canvasRect.rect.width / 2 / Mathf.Abs(tempPos.x) * tempPos.y);
                 }
                 else
                 {
-                    targetPos.y = Mathf.Max(((float)canvasRect.rect.height - 4) / 2 * (tempPos.y / Mathf.Abs(tempPos.y)), (float)canvasRect.rect.width / 2 / Mathf.Abs(tempPos.x) * tempPos.y);
+                    targetPos.y = Mathf.Max((canvasRect.rect.height - 4) / 2 * (tempPos.y / Mathf.Abs(tempPos.y)), canvasRect.rect.width / 2 / Mathf.Abs(tempPos.x) * tempPos.y);
                 }
 
                 if (tempPos.x > 0)
                 {
-                    targetPos.x = Mathf.Min(((float)canvasRect.rect.width / 2) * (tempPos.x / Mathf.Abs(tempPos.x)), (float)canvasRect.rect.height / 2 / Mathf.Abs(tempPos.y) * tempPos.x);
+                    targetPos.x = Mathf.Min((canvasRect.rect.width / 2) * (tempPos.x / Mathf.Abs(tempPos.x)), canvasRect.rect.height / 2 / Mathf.Abs(tempPos.y) * tempPos.x);
                 }
                 else
                 {
-                    targetPos.x = Mathf.Max(((float)canvasRect.rect.width / 2) * (tempPos.x / Mathf.Abs(tempPos.x)), (float)canvasRect.rect.height / 2 / Mathf.Abs(tempPos.y) * tempPos.x);
+                    targetPos.x = Mathf.Max((canvasRect.rect.width / 2) * (tempPos.x / Mathf.Abs(tempPos.x)), canvasRect.rect.height / 2 / Mathf.Abs(tempPos.y) * tempPos.x);
                 }
             }
             else
             {
-                targetPos.y = ((float)canvasRect.rect.width / 2 / Mathf.Abs(tempPos.x)) * tempPos.y;
-                targetPos.x = (((float)canvasRect.rect.width / 2) * (tempPos.x / Mathf.Abs(tempPos.x)));
+                targetPos.y = (canvasRect.rect.width / 2 / Mathf.Abs(tempPos.x)) * tempPos.y;
+                targetPos.x = ((canvasRect.rect.width / 2) * (tempPos.x / Mathf.Abs(tempPos.x)));
             }
         }
-        else if (Mathf.Abs(tempPos.y) > ((float)canvasRect.rect.height / 2))
+        else if (Mathf.Abs(tempPos.y) > (canvasRect.rect.height / 2))
         {
-            targetPos.x = ((float)canvasRect.rect.height - 4) / 2 / Mathf.Abs(tempPos.y) * tempPos.x;
-            targetPos.y = ((float)canvasRect.rect.height - 4) / 2 * (tempPos.y / Mathf.Abs(tempPos.y));
+            targetPos.x = (canvasRect.rect.height - 4) / 2 / Mathf.Abs(tempPos.y) * tempPos.x;
+            targetPos.y = (canvasRect.rect.height - 4) / 2 * (tempPos.y / Mathf.Abs(tempPos.y));
         }
 
 

@@ -187,9 +187,9 @@ public class MultiResultPanel : BasePanel
         MrAdManager.LevelFinish("level" + GameData.Instance.currentLevelID.ToString());
 
         // The success streak grows and the fail streak resets; ChallengeFail does the reverse.
-        int num = PlayerPrefs.GetInt("SuccessCount", 0);
-        num++;
-        PlayerPrefs.SetInt("SuccessCount", num);
+        int successCount = PlayerPrefs.GetInt("SuccessCount", 0);
+        successCount++;
+        PlayerPrefs.SetInt("SuccessCount", successCount);
         PlayerPrefs.SetInt("FailCount", 0);
 
         UIManager.Instance.GetPanel(PanelType.GamePanel).OnExit();
@@ -285,9 +285,9 @@ public class MultiResultPanel : BasePanel
         // 失败时候关卡统计事件 -- 后台里成功率（主要）
         MrAdManager.LevelFail("level" + GameData.Instance.currentLevelID.ToString());
 
-        int num = PlayerPrefs.GetInt("FailCount", 0);
-        num++;
-        PlayerPrefs.SetInt("FailCount", num);
+        int failCount = PlayerPrefs.GetInt("FailCount", 0);
+        failCount++;
+        PlayerPrefs.SetInt("FailCount", failCount);
         PlayerPrefs.SetInt("SuccessCount", 0);
 
         UIManager.Instance.GetPanel(PanelType.GamePanel).OnExit();
@@ -324,7 +324,7 @@ public class MultiResultPanel : BasePanel
         {
             if(i <= rankItems.Length - 1)
             {
-                rankItems[i].Display(i + 1, GameContrl.rankNameList[i], (i + 1 == rankResult) ? true : false);
+                rankItems[i].Display(i + 1, GameContrl.rankNameList[i], i + 1 == rankResult);
                 yield return new WaitForSeconds(0.3f);
             }
         }
@@ -333,11 +333,11 @@ public class MultiResultPanel : BasePanel
     /// <summary>
     /// rank is 1-based. Ranks past the last row are ignored.
     /// </summary>
-    public void DisplayAIRank(int rank, string name)
+    public void DisplayAIRank(int rank, string playerName)
     {
         if (rank - 1 <= rankItems.Length - 1)
         {
-            rankItems[rank - 1].Display(rank, name, false);
+            rankItems[rank - 1].Display(rank, playerName, false);
         }
     }
 

@@ -31,12 +31,12 @@ public class NameCreater : MonoBehaviour
                 nameList.Add(names[i]);
             }
         }
-        var sentive = sensitiveText.text.Split(',');
-        for (int i = 0; i < sentive.Length; i++)
+        var words = sensitiveText.text.Split(',');
+        for (int i = 0; i < words.Length; i++)
         {
-            if (!string.IsNullOrEmpty(sentive[i]))
+            if (!string.IsNullOrEmpty(words[i]))
             {
-                sensitiveList.Add(sentive[i]);
+                sensitiveList.Add(words[i]);
             }
         }
     }
@@ -44,75 +44,75 @@ public class NameCreater : MonoBehaviour
     public static string GetPlayerName()
     {
         // An empty stored name is reset to the default, and the default is returned.
-        var name = PlayerPrefs.GetString("PlayerName", "高手请改名");
-        if (string.IsNullOrEmpty(name))
+        var playerName = PlayerPrefs.GetString("PlayerName", "高手请改名");
+        if (string.IsNullOrEmpty(playerName))
         {
-            name = "高手请改名";
+            playerName = "高手请改名";
             PlayerPrefs.SetString("PlayerName", "高手请改名");
         }
-        return name;
+        return playerName;
     }
 
-    public static void SetPlayerName(string name)
+    public static void SetPlayerName(string playerName)
     {
-        PlayerPrefs.SetString("PlayerName", name);        
+        PlayerPrefs.SetString("PlayerName", playerName);        
     }
 
     /// <summary>
-    /// Returns count names: count - randompercent are picked from the file without repeats, and
-    /// randompercent are generated as "玩家" plus a number. The file must have at least count -
-    /// randompercent names, or indexing fails.
+    /// Returns count names: count - generatedCount are picked from the file without repeats, and
+    /// generatedCount are generated as "玩家" plus a number. The file must have at least count -
+    /// generatedCount names, or indexing fails.
     /// </summary>
-    public static List<string> GetName(int count,int randompercent)
+    public static List<string> GetName(int count,int generatedCount)
     {
         // Removes the player's own name so it cannot be drawn as an opponent.
         nameList.Remove(GetPlayerName());
-        var list = new List<string>();
-        var total = count - randompercent;
+        var names = new List<string>();
+        var fileCount = count - generatedCount;
         var ids = new List<int>();
         for (int i = 0; i < nameList.Count; i++)
         {
             ids.Add(i);
         }
-        for (int i = 0; i < total; i++)
+        for (int i = 0; i < fileCount; i++)
         {
             var index = UnityEngine.Random.Range(0, ids.Count);
-            var num = ids[index];
-            list.Add(nameList[num]);
+            var nameIndex = ids[index];
+            names.Add(nameList[nameIndex]);
             ids.RemoveAt(index);
         }
 
-        var nums = new List<int>();
-        var now = 0;
+        var usedNumbers = new List<int>();
+        var playerNumber = 0;
         // If the player has a generated name, its number is excluded so no opponent gets the same
         // one.
-        int.TryParse(GetPlayerName().Replace("玩家", ""), out now);
-        for (int i = 0; i < count - total; i++)
+        int.TryParse(GetPlayerName().Replace("玩家", ""), out playerNumber);
+        for (int i = 0; i < count - fileCount; i++)
         {
             // The upper bound is exclusive for ints, so numbers fall in 10000..99998.
-            var num = UnityEngine.Random.Range(10000, 99999);
-            while (nums.Contains(num) || now == num)
+            var number = UnityEngine.Random.Range(10000, 99999);
+            while (usedNumbers.Contains(number) || playerNumber == number)
             {
-                num = UnityEngine.Random.Range(10000, 99999);
+                number = UnityEngine.Random.Range(10000, 99999);
             }
-            nums.Add(num);
-            list.Add("玩家" + num);
+            usedNumbers.Add(number);
+            names.Add("玩家" + number);
         }
-        return list;
+        return names;
     }
 
     /// <summary>
     /// Spaces are stripped first, so "a b" matches the banned word "ab". Any substring match
     /// counts.
     /// </summary>
-    public static bool CheckInSensitiveList(string name)
+    public static bool CheckInSensitiveList(string playerName)
     {
-        name = name.Replace(" ", "");
-        foreach (var sentive in sensitiveList)
+        playerName = playerName.Replace(" ", "");
+        foreach (var word in sensitiveList)
         {
-            if (name.Contains(sentive) && !string.IsNullOrEmpty(sentive))
+            if (playerName.Contains(word) && !string.IsNullOrEmpty(word))
             {
-                Debug.Log(sentive);
+                Debug.Log(word);
                 return true;
             }
         }

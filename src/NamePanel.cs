@@ -37,9 +37,9 @@ public class NamePanel : MonoBehaviour
     }   
     public void RandomName()
     {
-        string thename = NameCreater.GetName(1, 0)[0];
-        inputField.text = thename;
-        NameCreater.SetPlayerName(thename);
-        GameController.Instance.playName = thename;
+        string newName = NameCreater.GetName(1, 0)[0];
+        inputField.text = newName;
+        NameCreater.SetPlayerName(newName);
+        GameController.Instance.playName = newName;
     }
 }

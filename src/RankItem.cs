@@ -10,11 +10,11 @@ public class RankItem : MonoBehaviour
     public Text nameTxt;
     public GameObject meObj;
 
-    public void Display(int rank, string name, bool me)
+    public void Display(int rank, string playerName, bool me)
     {
         gameObject.SetActive(true);
         rankTxt.text = rank.ToString();
-        nameTxt.text = name;
+        nameTxt.text = playerName;
         meObj.SetActive(me);
     }
 }

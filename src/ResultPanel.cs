@@ -293,7 +293,7 @@ public class ResultPanel : BasePanel
     void UpdateCoinDiamond()
     {
         coinTxt.text = MyExtension.FormatNum((decimal) GameData.Instance.coinNum, 2); 
-        diamondTxt.text = MyExtension.FormatNum((decimal) GameData.Instance.diamondsNum, 2);
+        diamondTxt.text = MyExtension.FormatNum(GameData.Instance.diamondsNum, 2);
         levelTxt.text = GameData.Instance.currentLevelID.ToString();
     }
     public void PayForReward()

@@ -76,8 +76,7 @@ public class BuyCarManager : MonoBehaviour {
         CarItem car = SlotManager.Instance.GetCarItemById(carLevel);
         // Price = Buy_Gold * Add_Gold^buyCount * (1 - discount); e.g. 100 * 1.1^2 * (1 - 0.2) =
         // 96.8.
-        double price = (double)car.Buy_Gold * Mathf.Pow(car.Add_Gold, buyCount) *(1- discount);
-        return price;
+        return (double)car.Buy_Gold * Mathf.Pow(car.Add_Gold, buyCount) *(1- discount);
     }
 
     public int getCarDiamondPrice(int carLevel)
@@ -185,28 +184,28 @@ public class BuyCarManager : MonoBehaviour {
     public int GetQuickCarID()
     {
 
-        List<int> mMergeCars = new List<int>();
+        List<int> candidates = new List<int>();
         for (int i = 0; i <= 7; i++)
         {
-            var mTemp = GetCanBuyState(GameData.Instance.maxCarLevel - i);
-            if (mTemp == CanBuyState.coin || mTemp == CanBuyState.ad)
+            var state = GetCanBuyState(GameData.Instance.maxCarLevel - i);
+            if (state == CanBuyState.coin || state == CanBuyState.ad)
             {
-                mMergeCars.Add(GameData.Instance.maxCarLevel - i);
+                candidates.Add(GameData.Instance.maxCarLevel - i);
             }
         }
 
         // Level n merges from 2^(n-1) cars of level 1, so price / 2^(n-1) is the cost per level-1
         // equivalent; e.g. level 4 at 800 gives 100.
-        double mMinPower = getCarCoinPrice(mMergeCars[0]) / Mathf.Pow(2, mMergeCars[0] - 1);
-        int minId = mMergeCars[0];
+        double minUnitPrice = getCarCoinPrice(candidates[0]) / Mathf.Pow(2, candidates[0] - 1);
+        int minId = candidates[0];
 
-        for (int i = 0; i < mMergeCars.Count; i++)
+        for (int i = 0; i < candidates.Count; i++)
         {
-            var mTemo1 = getCarCoinPrice(mMergeCars[i]) / Mathf.Pow(2, mMergeCars[i] - 1);
-            if (mTemo1 < mMinPower)
+            var unitPrice = getCarCoinPrice(candidates[i]) / Mathf.Pow(2, candidates[i] - 1);
+            if (unitPrice < minUnitPrice)
             {
-                mMinPower = mTemo1;
-                minId = mMergeCars[i];
+                minUnitPrice = unitPrice;
+                minId = candidates[i];
             }
         }
         return minId;
@@ -214,35 +213,35 @@ public class BuyCarManager : MonoBehaviour {
 
     public int GetFreeCarID()
     {
-        var mFreeCarsData = Table<FreeCarsData>.Find(GameData.Instance.maxCarLevel);
+        var freeCarsData = Table<FreeCarsData>.Find(GameData.Instance.maxCarLevel);
 
         // Random.Range(int,int) excludes the upper bound, and < gives level 01 the values 0 to
         // weight_01 - 1, as many as its weight.
-        int range = mFreeCarsData.random_weight_01 + mFreeCarsData.random_weight_02;
-        int mCount = Random.Range(0, range);
-        if (mCount < mFreeCarsData.random_weight_01)
+        int range = freeCarsData.random_weight_01 + freeCarsData.random_weight_02;
+        int roll = Random.Range(0, range);
+        if (roll < freeCarsData.random_weight_01)
         {
-            return mFreeCarsData.random_level_01;
+            return freeCarsData.random_level_01;
         }
         else
         {
-            return mFreeCarsData.random_level_02;
+            return freeCarsData.random_level_02;
         }
     }
 
     public int GetADCarID()
     {
-        var mFreeCarsData = Table<ADCarsData>.Find(GameData.Instance.maxCarLevel);
+        var adCarsData = Table<ADCarsData>.Find(GameData.Instance.maxCarLevel);
 
-        int range = mFreeCarsData.random_weight_01 + mFreeCarsData.random_weight_02;
-        int mCount = Random.Range(0, range);
-        if (mCount < mFreeCarsData.random_weight_01)
+        int range = adCarsData.random_weight_01 + adCarsData.random_weight_02;
+        int roll = Random.Range(0, range);
+        if (roll < adCarsData.random_weight_01)
         {
-            return mFreeCarsData.random_level_01;
+            return adCarsData.random_level_01;
         }
         else
         {
-            return mFreeCarsData.random_level_02;
+            return adCarsData.random_level_02;
         }
     }
 
@@ -289,10 +288,10 @@ public class BuyCarManager : MonoBehaviour {
             discount = 0;
             return;
         }
-        var mItemData = GetDataByMaxDiscountlevel();
+        var data = GetDataByMaxDiscountlevel();
 
         // The item value is a percentage; 20 gives a discount of 0.2.
-        discount = mItemData.value / 100f;
+        discount = data.value / 100f;
     }
 
     private itemData GetDataByMaxDiscountlevel()
@@ -309,25 +308,25 @@ public class BuyCarManager : MonoBehaviour {
 
     public void SyncSpeed()
     {
-        float temp = 1f;
+        float speed = 1f;
         if (MaxSpeedlevel != 0)
         {
-            var mItemData = GetDataByMaxSpeedlevel();
+            var data = GetDataByMaxSpeedlevel();
             // The bonuses add up: a 50% item with both boosts gives 1 + 0.5 + 2 + 5 = 8.5.
-            temp = temp + mItemData.value / 100f;
+            speed = speed + data.value / 100f;
         }
 
         if (GameController.Instance.up2RateSpeed)
         {
-            temp += 2f;
+            speed += 2f;
         }
 
         if (GameController.Instance.up5RateSpeed)
         {
-            temp += 5f;
+            speed += 5f;
         }
 
-        coinSpeed = temp;
+        coinSpeed = speed;
         GameController.EventDispatcher.DispatchEvent("event_outputspeed", SlotPanel.Instance.UpdateOutccputSpeed());
     }
 
@@ -354,21 +353,21 @@ public class BuyCarManager : MonoBehaviour {
             return string.Empty;
         }
 
-        string temp = "";
+        string result = "";
         foreach (var item in activeItems)
         {
             // This tests for an empty result, not for the first item, so an empty active flag on a
             // leading item drops the separator before the next one.
-            if (string.IsNullOrEmpty(temp))
+            if (string.IsNullOrEmpty(result))
             {
-                temp += item.active;
+                result += item.active;
             }
             else
             {
-                temp = temp + "-" + item.active;
+                result = result + "-" + item.active;
             }
         }
-        return temp;
+        return result;
     }
 
     #endregion
@@ -398,13 +397,13 @@ public class BuyCarManager : MonoBehaviour {
     public int CheckUpgradeCar(int currentCar)
     {
         int r = -1;
-        int canDo = GetFreeLevelUp();
-        if (canDo - currentCar > 5)
+        int freeLevel = GetFreeLevelUp();
+        if (freeLevel - currentCar > 5)
         {
             return r;
         }
 
-        var levelup = Table<FreeCarsLevelUpData>.Find(canDo - currentCar);
+        var levelup = Table<FreeCarsLevelUpData>.Find(freeLevel - currentCar);
         int total = 0;
         var datas = Table<FreeCarsLevelUpData>.values;
         for (int i = 0; i < datas.Count; i++)

@@ -109,9 +109,7 @@ public class NewCarPanel : BasePanel
                     }
                     else
                     {
-                        string _channel = TJApp.channel;
-
-                        switch (_channel)
+                        switch (TJApp.channel)
                         {
                             case "xiaomi":
                             case "oppo":
@@ -251,9 +249,7 @@ public class NewCarPanel : BasePanel
     {
         if (gameObject.activeInHierarchy)
         {
-            string curCoin = "";
-            curCoin = ((decimal)coinnum).FormatNum(2);
-            coinTxt.text = curCoin;
+            coinTxt.text = ((decimal)coinnum).FormatNum(2);
         }
     }
 

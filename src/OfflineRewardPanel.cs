@@ -73,9 +73,9 @@ public class OfflineRewardPanel : BasePanel
     /// Must be called before the player claims; reward stays 0 otherwise and the claim adds
     /// nothing.
     /// </summary>
-    public void SetReward(double _reward)
+    public void SetReward(double amount)
     {
-        reward = _reward;
+        reward = amount;
         rewardText.text = ((decimal)reward).FormatNum(2);
     }
 

@@ -199,7 +199,7 @@ public class SelectCarPanel : BasePanel
             }
             // Keeps the index inside the 50 built items when scrolled past the last car.
             currentCarIndex = Mathf.Clamp(currentCarIndex, 0, 49);
-            content.DOAnchorPosX(-(540 + (int) currentCarIndex * 350), 0.2f);
+            content.DOAnchorPosX(-(540 + currentCarIndex * 350), 0.2f);
             itemList[currentCarIndex].transform.localScale = Vector3.one * 1.5f;
         }
 

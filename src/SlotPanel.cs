@@ -204,24 +204,24 @@ public class SlotPanel : MonoBehaviour
         {
             // The target slot is picked once, before the branch, so both branches fill the same
             // random empty slot.
-            int r = UnityEngine.Random.Range(0, list.Count);
+            int index = UnityEngine.Random.Range(0, list.Count);
 
-            var list1 = FindNotEmptySlot();
+            var notEmptyList = FindNotEmptySlot();
             // With more than one empty slot the new car copies the highest car ID on the board.
             // With exactly one left, it copies a random occupied slot, which needs at least one
             // car already on the board.
             if (list.Count > 1)
             {
-                Debug.Log(list1.Count);
-                int m = FindMaxIdInNotEmptySlot();
-                CarItem item1 = SlotManager.Instance.GetCarItemById(m);
-                list[r].CreateCarItem(item1);
+                Debug.Log(notEmptyList.Count);
+                int maxId = FindMaxIdInNotEmptySlot();
+                CarItem item = SlotManager.Instance.GetCarItemById(maxId);
+                list[index].CreateCarItem(item);
             }
             else
             {
-                int n = UnityEngine.Random.Range(0, list1.Count);
-                CarItem item2 = SlotManager.Instance.GetCarItemById(list1[n].carItemUI.item.ID);
-                list[r].CreateCarItem(item2);
+                int copyIndex = UnityEngine.Random.Range(0, notEmptyList.Count);
+                CarItem item = SlotManager.Instance.GetCarItemById(notEmptyList[copyIndex].carItemUI.item.ID);
+                list[index].CreateCarItem(item);
             }
 
             // The coin-per-second total is sent again after every placement so listeners show the
@@ -244,13 +244,13 @@ public class SlotPanel : MonoBehaviour
         {
             // Any empty slot may get the car; the chosen slot is kept in currentCreateSlot so
             // callers can find it.
-            int r = UnityEngine.Random.Range(0, list.Count);
-            var list1 = FindNotEmptySlot();
+            int index = UnityEngine.Random.Range(0, list.Count);
+            var notEmptyList = FindNotEmptySlot();
             if (list.Count > 0)
             {
-                CarItem item2 = SlotManager.Instance.GetCarItemById(id);
-                list[r].CreateCarItem(item2);
-                currentCreateSlot = list[r];
+                CarItem item = SlotManager.Instance.GetCarItemById(id);
+                list[index].CreateCarItem(item);
+                currentCreateSlot = list[index];
             }
                
             GameController.EventDispatcher.DispatchEvent("event_outputspeed",this.UpdateOutccputSpeed());
@@ -267,8 +267,7 @@ public class SlotPanel : MonoBehaviour
 
     public bool CheckHaveEmpty()
     {
-        var slots = FindEmptySlot();
-        return slots.Count > 0;
+        return FindEmptySlot().Count > 0;
     }
 
     /// <summary>
@@ -282,8 +281,8 @@ public class SlotPanel : MonoBehaviour
         {
             if (list.Count > 0)
             {
-                CarItem item2 = SlotManager.Instance.GetCarItemById(id);
-                list[0].CreateCarItem(item2);
+                CarItem item = SlotManager.Instance.GetCarItemById(id);
+                list[0].CreateCarItem(item);
             }
 
             GameController.EventDispatcher.DispatchEvent("event_outputspeed", this.UpdateOutccputSpeed());

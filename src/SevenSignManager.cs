@@ -24,7 +24,7 @@ public class SevenSignManager : MonoBehaviour
         singleBtn = transform.Find("Image/SginBtn").GetComponent<Button>();
         backBtn = transform.Find("Image/BackBtn").GetComponent<Button>();
         doubleBtn.onClick.AddListener(DoubleSign);
-        singleBtn.onClick.AddListener(SingleBtn);
+        singleBtn.onClick.AddListener(SingleSign);
         backBtn.onClick.AddListener(BackInput);
         GameManager.Instance.sevenManager = this;
     }
@@ -45,20 +45,20 @@ public class SevenSignManager : MonoBehaviour
         // SignNum is always the next day to claim.
         for (int i = 1; i < 8; i++)
         {
-            GameObject x = Instantiate(itemObj);
-            x.transform.SetParent(itemPanel.transform);
-            x.transform.localScale = Vector3.one;
-            x.SetActive(true);
-            SignItem y = new SignItem();
+            GameObject itemGo = Instantiate(itemObj);
+            itemGo.transform.SetParent(itemPanel.transform);
+            itemGo.transform.localScale = Vector3.one;
+            itemGo.SetActive(true);
+            SignItem item = new SignItem();
             if (signDayNum < i)
             {
-                y.Init(x, i);
+                item.Init(itemGo, i);
             }
             else
             {
-                y.Init(x, i, true);
+                item.Init(itemGo, i, true);
             }
-            signs.Add(y);
+            signs.Add(item);
         }
         if (!TJCfg.adOpen)
         {
@@ -87,7 +87,7 @@ public class SevenSignManager : MonoBehaviour
             signs[signDayNum].GetAwards();
         });
     }
-    private void SingleBtn()
+    private void SingleSign()
     {
         signDayNum = PlayerPrefs.GetInt("SignNum", 0);
         if (signDayNum >= signs.Count)
@@ -121,29 +121,29 @@ public class SevenSignManager : MonoBehaviour
         public Image imageBg;
         private Text dayText;
         private Text signText;
-        private GameObject image;
+        private GameObject signedMark;
         public GameObject signObj;
-        private bool boolSign;
+        private bool isSigned;
         private int dayNum;
         public int multiplyNum = 1;
 
-        public void Init(GameObject obj, int num, bool isSign = false)
+        public void Init(GameObject obj, int day, bool isSign = false)
         {
             signObj = obj;
-            dayNum = num;
-            boolSign = isSign;
+            dayNum = day;
+            isSigned = isSign;
             itemBtn = signObj.transform.GetComponent<Button>();
             imageBg = signObj.transform.Find("Image").GetComponent<Image>();
             dayText = signObj.transform.Find("Image/DayImage/DayText").GetComponent<Text>();
             signText = signObj.transform.Find("Image/Text").GetComponent<Text>();
-            image = signObj.transform.Find("DayDown").gameObject;
+            signedMark = signObj.transform.Find("DayDown").gameObject;
             itemBtn.onClick.AddListener(InputDown);
             ShowSign();
         }
         private void InputDown()
         {
             SoundManager.Instance.ClickSound();
-            if (boolSign)
+            if (isSigned)
             {
                 GameManager.Instance.nowUI.ShowText("今日已签到");
                 return;
@@ -157,11 +157,11 @@ public class SevenSignManager : MonoBehaviour
             // Reward grows by 10 per day: day 1 gives 60, day 7 gives 120.
             signText.text = (dayNum * 10 + 50).ToString();
             imageBg.sprite = Resources.Load<Sprite>("GreyGrid");
-            image.transform.gameObject.SetActive(boolSign);
+            signedMark.transform.gameObject.SetActive(isSigned);
         }
         public void GetAwards()
         {
-            if (boolSign)
+            if (isSigned)
             {
                 GameManager.Instance.nowUI.ShowText("今日已签到");
                 return;
@@ -174,7 +174,7 @@ public class SevenSignManager : MonoBehaviour
                 {
                     PlayerPrefs.SetInt("SignNum", dayNum);
                     PlayerPrefs.SetInt("showRateDay", DateTime.Now.Day);
-                    boolSign = true;
+                    isSigned = true;
                     ShowSign();
                     GameManager.Instance.wallet.Money += (dayNum * 10 + 50) * multiplyNum;
                     // A doubled day-3 claim adds (3*10+50)*2 = 160 diamonds.

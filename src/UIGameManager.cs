@@ -61,7 +61,7 @@ public class UIGameManager : MonoBehaviour
     private GameObject surePanel;
     private Button sureAdsBtn;
     private GameObject cancelBtn;
-    private Action isAction;
+    private Action sureAction;
     private Text adsText;
 
     private string redeemFile = "";//兑换码文件字符串
@@ -422,7 +422,7 @@ public class UIGameManager : MonoBehaviour
     //显示提示条
     public void ShowSurePanel(string str,Action action = null,bool isShowCancle =false)
     {
-        isAction = action;
+        sureAction = action;
         surePanel.SetActive(true);
         // Moves the panel to the last sibling, which makes Unity UI draw it over its siblings.
         surePanel.transform.SetAsLastSibling();
@@ -452,9 +452,9 @@ public class UIGameManager : MonoBehaviour
     /// </summary>
     void SureAdsShow()
     {
-        if (isAction != null)
+        if (sureAction != null)
         {
-            isAction();
+            sureAction();
         }
         surePanel.SetActive(false);
         SoundManager.Instance.ClickSound();
@@ -478,18 +478,18 @@ public class UIGameManager : MonoBehaviour
             return false;
         }
         string titleStr = codeStr.Substring(0, 5);
-        string num = codeStr.Substring(5, 6);
-        Debug.Log(num);
+        string numStr = codeStr.Substring(5, 6);
+        Debug.Log(numStr);
         int number;
        
         // TryParse also accepts a leading sign, so "-00001" parses. The range checks below reject
         // it by falling through to "invalid".
-        if (!int.TryParse(num,out number))
+        if (!int.TryParse(numStr,out number))
         {
             ShowText("无效的兑换码");
             return false;
         }
-        number = int.Parse(num);
+        number = int.Parse(numStr);
 
         if (titleStr == "ACSGW")
         {

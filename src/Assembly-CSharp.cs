@@ -1,17 +1,8 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
-using System.Linq;
-using System.Runtime.CompilerServices;
 using DG.Tweening;
 using LitJson;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
-using TJ.DevKit;
 using UnityEngine;
-using UnityEngine.Events;
-using UnityEngine.Networking;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public class GuideTrigger : MonoBehaviour
@@ -98,44 +89,43 @@ public class CurrencyEffect : MonoBehaviour
 	public void _PlayEffect(CurrencyEffect.CurrencyType _currencyType, int _coinCount, Vector3 startPos, float delayTime)
 	{
 		this.currencyType = _currencyType;
-		int num2;
+		int iconCount;
 		if (_currencyType == CurrencyEffect.CurrencyType.coin)
 		{
 			// Coins arrive in larger amounts than diamonds, so only every third coin gets an icon.
 			// Diamonds map one to one before the cap.
-			num2 = (int)((float)_coinCount / 3f);
+			iconCount = (int)(_coinCount / 3f);
 		}
 		else
 		{
-			num2 = _coinCount;
+			iconCount = _coinCount;
 		}
-		if (num2 > 10)
+		if (iconCount > 10)
 		{
-			num2 = 10;
+			iconCount = 10;
 		}
-		int tempCount = 0;
-		for (int i = 0; i < num2; i++)
+		int arrivedCount = 0;
+		for (int i = 0; i < iconCount; i++)
 		{
-			GameObject gameObject = global::UnityEngine.Object.Instantiate<GameObject>(this.coinPrefab);
-			gameObject.gameObject.SetActive(true);
-			gameObject.transform.SetParent(this.EffectRoot, false);
-			gameObject.transform.position = startPos;
-			gameObject.GetComponent<RectTransform>().DOMove(this.targetPos.position, 0.3f, false).OnComplete(delegate
+			GameObject icon = global::UnityEngine.Object.Instantiate<GameObject>(this.coinPrefab);
+			icon.SetActive(true);
+			icon.transform.SetParent(this.EffectRoot, false);
+			icon.transform.position = startPos;
+			icon.GetComponent<RectTransform>().DOMove(this.targetPos.position, 0.3f, false).OnComplete(delegate
 			{
-				float num = UnityEngine.Random.Range(0.4f, 0.8f);
-				gameObject.transform.DOScale(0.5f, num).OnComplete(delegate
+				float scaleDuration = UnityEngine.Random.Range(0.4f, 0.8f);
+				icon.transform.DOScale(0.5f, scaleDuration).OnComplete(delegate
 				{
-					global::UnityEngine.Object.Destroy(gameObject);
+					global::UnityEngine.Object.Destroy(icon);
 				});
-				int num3 = tempCount;
-				tempCount = num3 + 1;
-				// The shown total is refreshed only when the last icon lands. tempCount is shared
+				arrivedCount++;
+				// The shown total is refreshed only when the last icon lands. arrivedCount is shared
 				// by all the closures, so this fires once, when the final arrival completes.
-				if (tempCount == num2)
+				if (arrivedCount == iconCount)
 				{
 					this.SyncCoin();
 				}
-			}).SetDelay(0.1f * (float)i + delayTime);
+			}).SetDelay(0.1f * i + delayTime);
 		}
 	}
 

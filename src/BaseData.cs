@@ -12,8 +12,8 @@ public class BaseData
         var fields = GetType().GetFields();
         foreach(var f in fields)
         {
-            var ff = data.GetType().GetField(f.Name);
-            f.SetValue(this, ff.GetValue(data));
+            var sourceField = data.GetType().GetField(f.Name);
+            f.SetValue(this, sourceField.GetValue(data));
         }
     }
 
@@ -23,13 +23,13 @@ public class BaseData
         var fields = GetType().GetFields();
         foreach (var f in fields)
         {
-            var v = f.GetValue(this);
+            var value = f.GetValue(this);
             if(f.FieldType == typeof(int))
             {
 
-                if((int)v == valueId)
+                if((int)value == valueId)
                 {
-                    ret += string.Format("{0}:{1} ", f.Name, v);
+                    ret += string.Format("{0}:{1} ", f.Name, value);
                     break;
                 }
             }

@@ -55,9 +55,9 @@ public class ColorHelper : MonoBehaviour
     /// </summary>
     public void RandomColor()
     {
-        int a = UnityEngine.Random.Range(0, camColor.Count);
-        m_camera.backgroundColor = camColor[a];
-        m_roadMat.SetColor("_Color", roadColor[a]);
+        int index = UnityEngine.Random.Range(0, camColor.Count);
+        m_camera.backgroundColor = camColor[index];
+        m_roadMat.SetColor("_Color", roadColor[index]);
     }
 
     /// <summary>

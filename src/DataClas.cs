@@ -133,10 +133,10 @@ public class gridgroupData : BaseData
         {
             // Reads the BlockN property by name through reflection, so each of Block1 to Block25
             // must stay an int property.
-            var mId = (int)GetType().GetProperty("Block" + i).GetValue(this, null);
-            if (mId != 0)
+            var gridId = (int)GetType().GetProperty("Block" + i).GetValue(this, null);
+            if (gridId != 0)
             {
-                var grid = Table<gridData>.Find(mId);
+                var grid = Table<gridData>.Find(gridId);
                 if (grid != null)
                 {
                     // The table row itself is initialised and added, not a copy, so every group

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Application, Screen, LayerMask, KeyCode, SceneManager, UnityWebRequest and the Android Java bridge.
+// Stand-in for the Unity engine: Application, Screen, LayerMask, KeyCode, SceneManager and the Android Java bridge.
 using System;
 
 namespace UnityEngine
@@ -68,10 +68,4 @@ namespace UnityEngine.SceneManagement
             SceneBuilder?.Invoke();
         }
     }
-}
-
-namespace UnityEngine.Networking
-{
-    // Nothing in the game makes a request; the type keeps the namespace that src/Assembly-CSharp.cs names in a using.
-    public class UnityWebRequest { }
 }

@@ -327,7 +327,7 @@ public class BuyCarManager : MonoBehaviour {
         }
 
         coinSpeed = speed;
-        GameController.EventDispatcher.DispatchEvent("event_outputspeed", SlotPanel.Instance.UpdateOutccputSpeed());
+        GameController.EventDispatcher.DispatchEvent("event_outputspeed", SlotPanel.Instance.UpdateOutputSpeed());
     }
 
     private itemData GetDataByMaxSpeedlevel()

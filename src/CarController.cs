@@ -1426,7 +1426,7 @@ public class CarController : MonoBehaviour
                     if (continueTimes > 0)
                     {
                         continueTimes--;
-                        GameController.Instance.DiaplayContinuePanel();
+                        GameController.Instance.DisplayContinuePanel();
                     }
                     else
                     {
@@ -1439,7 +1439,7 @@ public class CarController : MonoBehaviour
                     if (continueTimes > 0)
                     {
                         continueTimes--;
-                        GameController.Instance.DiaplayContinuePanel();
+                        GameController.Instance.DisplayContinuePanel();
                     }
                     else
                     {
@@ -1476,7 +1476,7 @@ public class CarController : MonoBehaviour
                     if (continueTimes > 0)
                     {
                         continueTimes--;
-                        GameController.Instance.DiaplayContinuePanel();
+                        GameController.Instance.DisplayContinuePanel();
                     }
                     else
                     {
@@ -1489,7 +1489,7 @@ public class CarController : MonoBehaviour
                     if (continueTimes > 0)
                     {
                         continueTimes--;
-                        GameController.Instance.DiaplayContinuePanel();
+                        GameController.Instance.DisplayContinuePanel();
                     }
                     else
                     {

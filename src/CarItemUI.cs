@@ -31,7 +31,7 @@ public class CarItemUI : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
         canvasGroup = gameObject.GetOrAddComponent<CanvasGroup>();
         canvasGroup.blocksRaycasts = false;
         SlotPanel.Instance.FindSelectSameSlot(slot, item);
-        SlotPanel.Instance.DiplayTrashImg();
+        SlotPanel.Instance.DisplayTrashImg();
     }
 
     public void OnDrag(PointerEventData eventData)
@@ -75,7 +75,7 @@ public class CarItemUI : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
                 return;
             }
         }
-        GameController.EventDispatcher.DispatchEvent("event_outputspeed", SlotPanel.Instance.UpdateOutccputSpeed());
+        GameController.EventDispatcher.DispatchEvent("event_outputspeed", SlotPanel.Instance.UpdateOutputSpeed());
         GameData.Instance.SaveData();
     }
 

@@ -42,7 +42,7 @@ public class EndLessMapCreater : MonoBehaviour
 
     private EndLessMapUnit needremove;
 
-    public void CreatNext()
+    public void CreateNext()
     {
         if (mapRoot == null)
         {
@@ -71,7 +71,7 @@ public class EndLessMapCreater : MonoBehaviour
             mapRoot.Remove(needremove);
         }
         needremove = passedUnit;
-        CreatNext();
+        CreateNext();
 
         // The speed cap comes from the oldest remaining segment.
         car.roadMaxSpeed = mapRoot[0].m_roadData.speedmax;
@@ -89,16 +89,16 @@ public class EndLessMapCreater : MonoBehaviour
             }
             mapRoot.Clear();
         }
-        CreatNext();
-        CreatNext();
-        CreatNext();
+        CreateNext();
+        CreateNext();
+        CreateNext();
         StartCoroutine(DelayShow());
         carRoot.SetActive(true);
         carRoot.transform.position = startPos;
         carCam.Init();
         car = carRoot.GetComponent<CarController>();
         car.InfiniteGameReady(mapRoot[0].m_roadData);
-        (UIManager.Instance.GetPanel(PanelType.GamePanel) as GamePanel).InitGrogress(startPos, Vector3.zero, carRoot.transform,GameModel.Infinite);
+        (UIManager.Instance.GetPanel(PanelType.GamePanel) as GamePanel).InitProgress(startPos, Vector3.zero, carRoot.transform,GameModel.Infinite);
     }
 
     IEnumerator DelayShow()

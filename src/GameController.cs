@@ -197,7 +197,7 @@ public class GameController : MonoBehaviour
         while (true)
         {
             yield return new WaitForSeconds(1);
-            GameData.Instance.coinNum += (double)IncomePerSecond(SlotPanel.Instance.UpdateOutccputSpeed());
+            GameData.Instance.coinNum += (double)IncomePerSecond(SlotPanel.Instance.UpdateOutputSpeed());
             EventDispatcher.DispatchEvent("event_updatecoin", GameData.Instance.coinNum);
             GameData.Instance.SaveData();
         }
@@ -236,7 +236,7 @@ public class GameController : MonoBehaviour
         {
             yield break;
         }
-        double reward = Math.Floor((double)IncomePerSecond(SlotPanel.Instance.UpdateOutccputSpeed()) * awaySeconds * row.revenue_multiple);
+        double reward = Math.Floor((double)IncomePerSecond(SlotPanel.Instance.UpdateOutputSpeed()) * awaySeconds * row.revenue_multiple);
         if (reward <= 0)
         {
             yield break;
@@ -264,7 +264,7 @@ public class GameController : MonoBehaviour
             guidePanel.FirstGuideAnim();
             return;
         }
-        mapCreater.StarGame();
+        mapCreater.StartGame();
         EnterGamePanel();
     }
 
@@ -276,7 +276,7 @@ public class GameController : MonoBehaviour
         gameModel = GameModel.Multiplayer;
         GameTimer = 0;
         SetPlayerCar(SlotManager.Instance.GetCarItemById(currentCarId));
-        mapCreater.MultiPlayStarGame();
+        mapCreater.MultiPlayStartGame();
         EnterGamePanel();
     }
 
@@ -377,7 +377,7 @@ public class GameController : MonoBehaviour
     /// <summary>
     /// 显示续玩面板
     /// </summary>
-    public void DiaplayContinuePanel()
+    public void DisplayContinuePanel()
     {
         ((GamePanel)UIManager.Instance.GetPanel(PanelType.GamePanel)).DisplayContinuePanel();
     }
@@ -403,7 +403,7 @@ public class GameController : MonoBehaviour
     /// <summary>
     /// 选车：以后比赛都用这辆车
     /// </summary>
-    public void UpdataCarPreView(CarItem carItem)
+    public void UpdateCarPreview(CarItem carItem)
     {
         currentCarId = carItem.ID;
         PlayerPrefs.SetInt("CurrentCarId", currentCarId);

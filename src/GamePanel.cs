@@ -297,7 +297,7 @@ public class GamePanel : BasePanel
     /// <param name="startpos"></param>
     /// <param name="finishpos"></param>
     /// <param name="car"></param>
-    public void InitGrogress(Vector3 startpos, Vector3 finishpos, Transform car, GameModel gamemodel)
+    public void InitProgress(Vector3 startpos, Vector3 finishpos, Transform car, GameModel gamemodel)
     {
         grogressTxt.text = "";
         this.startPos = startpos;

@@ -99,7 +99,7 @@ public class GuidePanel : MonoBehaviour
         isGameStart = false;
         isMouseDown = false;
         // The map is started here and again in GamePlayBtnClick.
-        GameController.Instance.mapCreater.StarGame();
+        GameController.Instance.mapCreater.StartGame();
         ((MainPanel)UIManager.Instance.GetPanel(PanelType.MainPanel)).HideMainPanel();
         SoundControl.Instance.StopBG();
         anim2Objs[3].SetActive(false);
@@ -129,7 +129,7 @@ public class GuidePanel : MonoBehaviour
         gameTipTxt.gameObject.SetActive(true);
         img.enabled = false;
         UIManager.Instance.GetPanel(PanelType.GamePanel).OnEnter();
-        GameController.Instance.mapCreater.StarGame();
+        GameController.Instance.mapCreater.StartGame();
         StartGuide();
         for (int i = 0; i < guideTriggers.Length; i++)
         {

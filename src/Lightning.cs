@@ -26,9 +26,9 @@ public class Lightning : MonoBehaviour
     {
 
         // The integer Random.Range excludes its maximum, so the delay is 2 to 5 seconds.
-        TimerManager.AddDelayTimer(timerName, UnityEngine.Random.Range(2, 6), StartLighning);
+        TimerManager.AddDelayTimer(timerName, UnityEngine.Random.Range(2, 6), StartLightning);
     }
-    public void StartLighning(System.Object[] args)
+    public void StartLightning(System.Object[] args)
     {
         if (sunLight == null)
         {
@@ -70,7 +70,7 @@ public class Lightning : MonoBehaviour
         // schedules the next one, so flashes repeat until disabled.
         flashTween = DOTween.To(() => { return intensity; }, x => intensity = x, endValue, singletime).SetEase(Ease.InCubic).OnUpdate(() => { sunLight.intensity = intensity; }).SetEase(curve).SetLoops(2).OnComplete(() =>
         {
-            TimerManager.AddDelayTimer(timerName, UnityEngine.Random.Range(2, 6), StartLighning);
+            TimerManager.AddDelayTimer(timerName, UnityEngine.Random.Range(2, 6), StartLightning);
         });
     }
     private void OnDisable()

@@ -67,7 +67,7 @@ public class MainPanel : BasePanel
         UpdateCritState();
         UpdateTryCarState();
         UpdateCoin(GameData.Instance.coinNum);
-        OnOutputSpeed(SlotPanel.Instance.UpdateOutccputSpeed());
+        OnOutputSpeed(SlotPanel.Instance.UpdateOutputSpeed());
     }
 
     public override void UpdateCoin(double coin)

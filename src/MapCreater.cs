@@ -222,7 +222,7 @@ public class MapCreater : MonoBehaviour
     }
 
 
-    public Vector3 StarGame()
+    public Vector3 StartGame()
     {
         isCrown = false;
 
@@ -264,7 +264,7 @@ public class MapCreater : MonoBehaviour
         }
         Debug.Log("终点角度：" + car.finishAngle);
 
-        (UIManager.Instance.GetPanel(PanelType.GamePanel) as GamePanel).InitGrogress(startPos, finishPos, carRoot.transform, GameModel.normal);
+        (UIManager.Instance.GetPanel(PanelType.GamePanel) as GamePanel).InitProgress(startPos, finishPos, carRoot.transform, GameModel.normal);
 
         Debug.Log("多人模式路面宽度：" + roadCornerList[0].roadWidth);
         return roadObjs[0].transform.position;
@@ -275,7 +275,7 @@ public class MapCreater : MonoBehaviour
     /// <summary>
     /// 多人模式开始游戏
     /// </summary>
-    public void MultiPlayStarGame()
+    public void MultiPlayStartGame()
     {
         DestroyRoads();
         CreateRoad(GameData.Instance.currentLevelID, true);    //生成长短赛道
@@ -313,7 +313,7 @@ public class MapCreater : MonoBehaviour
         {
             car.finishAngle = 180;
         }
-        (UIManager.Instance.GetPanel(PanelType.GamePanel) as GamePanel).InitGrogress(startPos, finishPos, carRoot.transform, GameModel.Multiplayer);
+        (UIManager.Instance.GetPanel(PanelType.GamePanel) as GamePanel).InitProgress(startPos, finishPos, carRoot.transform, GameModel.Multiplayer);
         car.originPos = car.transform.position;
         //创建AI来进行比赛
         CreateAICar(roadCornerList[0].roadWidth);

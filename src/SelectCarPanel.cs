@@ -260,7 +260,7 @@ public class SelectCarPanel : BasePanel
     public void SelectBtnClick()
     {
         CarItem carInfo = itemList[currentCarIndex].carItem;
-        GameController.Instance.UpdataCarPreView(carInfo);
+        GameController.Instance.UpdateCarPreview(carInfo);
     }
 
     #endregion

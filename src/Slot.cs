@@ -104,7 +104,7 @@ public class Slot : MonoBehaviour
 
         CreateCarItem(SlotManager.Instance.GetCarItemById(carId));
         SlotPanel.Instance.playEffect(transform.position);
-        GameController.EventDispatcher.DispatchEvent("event_outputspeed", SlotPanel.Instance.UpdateOutccputSpeed());
+        GameController.EventDispatcher.DispatchEvent("event_outputspeed", SlotPanel.Instance.UpdateOutputSpeed());
         GameData.Instance.SaveData();
     }
 

@@ -226,7 +226,7 @@ public class SlotPanel : MonoBehaviour
 
             // The coin-per-second total is sent again after every placement so listeners show the
             // new rate.
-            GameController.EventDispatcher.DispatchEvent("event_outputspeed",this.UpdateOutccputSpeed());
+            GameController.EventDispatcher.DispatchEvent("event_outputspeed",this.UpdateOutputSpeed());
         }
         else
         {
@@ -253,7 +253,7 @@ public class SlotPanel : MonoBehaviour
                 currentCreateSlot = list[index];
             }
                
-            GameController.EventDispatcher.DispatchEvent("event_outputspeed",this.UpdateOutccputSpeed());
+            GameController.EventDispatcher.DispatchEvent("event_outputspeed",this.UpdateOutputSpeed());
             return true;
         }
         else
@@ -285,7 +285,7 @@ public class SlotPanel : MonoBehaviour
                 list[0].CreateCarItem(item);
             }
 
-            GameController.EventDispatcher.DispatchEvent("event_outputspeed", this.UpdateOutccputSpeed());
+            GameController.EventDispatcher.DispatchEvent("event_outputspeed", this.UpdateOutputSpeed());
             return true;
         }
         else
@@ -747,7 +747,7 @@ public class SlotPanel : MonoBehaviour
     /// add nothing, and an empty board gives 0. Decimal is used so large totals do not lose
     /// precision.
     /// </summary>
-    public decimal UpdateOutccputSpeed()
+    public decimal UpdateOutputSpeed()
     {
         decimal outputSpeed = 0;
         notEmptySlotList = null;
@@ -763,7 +763,7 @@ public class SlotPanel : MonoBehaviour
         return outputSpeed;
     }
 
-    public void DiplayTrashImg()
+    public void DisplayTrashImg()
     {
         // Half alpha marks the trash as a drop target during a drag; RevertTrashImg sets it back
         // to fully opaque.

@@ -149,7 +149,7 @@ public class RaceTests
         Scene.Start();
         GameData.Instance.currentLevelID = 2;
         var map = GameController.Instance.mapCreater;
-        map.StarGame();
+        map.StartGame();
         // The start, then a turn down (-z, type 0) and back along +x (type 1) at each change of direction.
         Assert.Equal(new[] { 1, 0, 1, 0, 1, 0 }, map.roadCornerList.Select(c => c.turnCornerType));
         foreach (var (c, next) in map.roadCornerList.Skip(1).Zip(map.roadCornerList.Skip(2)))
@@ -165,11 +165,11 @@ public class RaceTests
         try
         {
             road.block6 = 0;   // the road now ends along +x
-            map.StarGame();
+            map.StartGame();
             Assert.Equal(5, map.roadCornerList.Count);
             Assert.Equal(90, Car.finishAngle);
             (road.block2, road.block3, road.block4, road.block5) = (0, 0, 0, 0);   // one straight, no turn
-            map.StarGame();
+            map.StartGame();
             Assert.Single(map.roadCornerList);
         }
         finally { (road.block2, road.block3, road.block4, road.block5, road.block6) = (6, 1, 6, 1, 6); }

@@ -77,7 +77,7 @@ public class EndLessMapCreater : MonoBehaviour
         car.roadMaxSpeed = mapRoot[0].m_roadData.speedmax;
     }
 
-    public void TestCreate()
+    public void StartEndless()
     {
         getCoin = 0;
         getDiamond = 0;
@@ -117,7 +117,7 @@ public class EndLessMapCreater : MonoBehaviour
 
     
 
-    public void DestroyCoinObj()
+    public void DestroyRoads()
     {
         if (mapRoot != null)
         {

@@ -289,7 +289,7 @@ public class GameController : MonoBehaviour
         GameTimer = 0;
         SetPlayerCar(SlotManager.Instance.GetCarItemById(currentCarId));
         mapCreater.DestroyRoads();
-        EndLessMapCreater.Instance.TestCreate();
+        EndLessMapCreater.Instance.StartEndless();
         EnterGamePanel();
     }
 
@@ -360,7 +360,7 @@ public class GameController : MonoBehaviour
         MrAdManager.Event("challenge_end", endLess.getCoin.ToString(), endLess.getDiamond.ToString());
         endLess.getCoin = 0;
         endLess.getDiamond = 0;
-        endLess.DestroyCoinObj();
+        endLess.DestroyRoads();
 
         UIManager.Instance.GetPanel(PanelType.GamePanel).OnExit();
         MainPanel mainPanel = (MainPanel)UIManager.Instance.GetPanel(PanelType.MainPanel);

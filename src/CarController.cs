@@ -88,7 +88,7 @@ public class CarController : MonoBehaviour
     void Awake()
     {
         // Awake must run before anything reads rigid or gameCamFollow. carChallenge has to be
-        // assigned in the scene, or line 91 throws.
+        // assigned in the scene, or the GetComponent call below throws.
         rigid = GetComponent<Rigidbody>();
         gameCamFollow = carChallenge.GetComponent<GameCameraFllow>();
 
@@ -226,7 +226,7 @@ public class CarController : MonoBehaviour
         int passedIndex = 0;
         // Picks the last corner whose insidePoint.x is below the car's x. The corner list has to
         // be ordered along the track for this to find the current corner. If no corner qualifies,
-        // index 0 is used. An empty list throws on line 214.
+        // index 0 is used. An empty list throws just after the loop.
         for (int i = 0; i < roadCornerList.Count; i++)
         {
             if (transform.position.x > roadCornerList[i].insidePoint.x)
@@ -643,7 +643,7 @@ public class CarController : MonoBehaviour
 
     private void CarDriftState(float timedelta)
     {
-        // Guards against dividing by zero. At speed 0 the turn radius on line 590 would be 0.
+        // Guards against dividing by zero. At speed 0 the turn radius below would be 0.
         if (curMoveSpeed == 0)
         {
             carState = CarState.Move;

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The main screen and the merge board (JOBS.md 1–6), then the rules they rest on.</summary>
+/// <summary>The main screen and the merge board, then the rules they rest on.</summary>
 public class MergeBoardTests
 {
     const string Slots = "Canvas/SlotPanel/Slot(Clone)", Items = "Canvas/SelectCarPanel/content/SelectItem(Clone)";

@@ -71,7 +71,7 @@ public class CarController : MonoBehaviour
     public Transform carFBXRoot;
     public Vector3 startRotate;
     public GameObject DriftTrailRoot;
-    List<GameObject> needToDestoryTrailRenderers = new List<GameObject>();
+    List<GameObject> needToDestroyTrailRenderers = new List<GameObject>();
     TrailRenderer[] currentTrailRenderer;
     private bool canPlayDriftTail = false;
 
@@ -174,7 +174,7 @@ public class CarController : MonoBehaviour
                 if (currentTrailRenderer[i] != null)
                 {
                     currentTrailRenderer[i].transform.SetParent(null);
-                    needToDestoryTrailRenderers.Add(currentTrailRenderer[i].gameObject);
+                    needToDestroyTrailRenderers.Add(currentTrailRenderer[i].gameObject);
                 }
             }
         }
@@ -212,13 +212,13 @@ public class CarController : MonoBehaviour
     {
         isready = true;
 
-        if (needToDestoryTrailRenderers != null && needToDestoryTrailRenderers.Count > 0)
+        if (needToDestroyTrailRenderers != null && needToDestroyTrailRenderers.Count > 0)
         {
-            foreach (GameObject trailObj in needToDestoryTrailRenderers)
+            foreach (GameObject trailObj in needToDestroyTrailRenderers)
             {
                 Destroy(trailObj);
             }
-            needToDestoryTrailRenderers.Clear();
+            needToDestroyTrailRenderers.Clear();
         }
 
         gameModel = gamemodel;

@@ -32,7 +32,7 @@ public class CarControllerAI : MonoBehaviour
     private CarWheel[] carWheels;
     private TrailRenderer[] trails;
     private List<GameObject> currentTrails = new List<GameObject>();
-    private List<GameObject> needToDestoryTrails = new List<GameObject>();
+    private List<GameObject> needToDestroyTrails = new List<GameObject>();
     private Tweener turnTweener;
 
     private List<RoadCorner> roadCornerList;
@@ -368,7 +368,7 @@ public class CarControllerAI : MonoBehaviour
             if (currentTrails[i] != null)
             {
                 currentTrails[i].transform.SetParent(null);
-                needToDestoryTrails.Add(currentTrails[i]);
+                needToDestroyTrails.Add(currentTrails[i]);
             }
         }
         currentTrails.Clear();
@@ -380,10 +380,10 @@ public class CarControllerAI : MonoBehaviour
     public void ClearDriftTrail()
     {
         StopDriftTrail();
-        for (int i = 0; i < needToDestoryTrails.Count; i++)
+        for (int i = 0; i < needToDestroyTrails.Count; i++)
         {
-            Destroy(needToDestoryTrails[i]);
+            Destroy(needToDestroyTrails[i]);
         }
-        needToDestoryTrails.Clear();
+        needToDestroyTrails.Clear();
     }
 }

@@ -94,7 +94,7 @@ public class GamePanel : BasePanel
     /// <summary>
     /// 总里程
     /// </summary>
-    float totalGrogress;
+    float totalProgress;
     /// <summary>
     /// 游戏是否开始
     /// </summary>
@@ -267,7 +267,7 @@ public class GamePanel : BasePanel
         {
             // Clamped to 0–1, so the text stays between 0% and 100% even past the finish or behind
             // the start.
-            grogressTxt.text = (Mathf.Clamp((Mathf.Abs(carDeltaPos.x) + Mathf.Abs(carDeltaPos.z)) / totalGrogress, 0, 1) * 100).ToString("f0") + "%";
+            grogressTxt.text = (Mathf.Clamp((Mathf.Abs(carDeltaPos.x) + Mathf.Abs(carDeltaPos.z)) / totalProgress, 0, 1) * 100).ToString("f0") + "%";
         }
         else
         {
@@ -338,21 +338,21 @@ public class GamePanel : BasePanel
         {
             GameController.Instance.mapCreater.SureCarStart();
             isGameStart = true;
-            // totalGrogress is set in the same frame as isGameStart, before any Update can divide
+            // totalProgress is set in the same frame as isGameStart, before any Update can divide
             // by it.
             Vector3 startToFinish = finishPos - startPos;
-            totalGrogress = Mathf.Abs(startToFinish.x) + Mathf.Abs(startToFinish.z);
+            totalProgress = Mathf.Abs(startToFinish.x) + Mathf.Abs(startToFinish.z);
         }
         else if (gameModel == GameModel.Multiplayer)
         {
             GameController.Instance.mapCreater.MultiSureStart();
             isGameStart = true;
             Vector3 startToFinish = finishPos - startPos;
-            totalGrogress = Mathf.Abs(startToFinish.x) + Mathf.Abs(startToFinish.z);
+            totalProgress = Mathf.Abs(startToFinish.x) + Mathf.Abs(startToFinish.z);
         }
         else
         {
-            // Endless mode never sets totalGrogress; its progress path does not use it.
+            // Endless mode never sets totalProgress; its progress path does not use it.
             EndLessMapCreater.Instance.SureCarStart();
             isGameStart = true;
         }
